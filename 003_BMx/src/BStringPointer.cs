@@ -1,0 +1,38 @@
+internal unsafe class BStringPointer : NativeResourceBase, System.IDisposable
+{
+    private System.IntPtr handle;
+
+    /// <summary>
+    /// Allocates a BSTR copy of value and writes its address to target. That address is only valid
+    /// until this object frees it. A null value yields a zero handle and a null target.
+    /// </summary>
+    public BStringPointer(char** target, string value)
+    {
+        System.IntPtr allocated = System.Runtime.InteropServices.Marshal.StringToBSTR(value);
+
+        this.handle = allocated;
+        *target = (char*)handle.ToPointer();
+    }
+
+    private void Free()
+    {
+        // A zero handle comes from a null string, so FreeBSTR is skipped.
+        if (handle != System.IntPtr.Zero)
+            System.Runtime.InteropServices.Marshal.FreeBSTR(handle);
+    }
+
+    [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose5(bool disposing)
+    {
+        if (disposing)
+            this.Free();
+        else
+            this.Free();
+    }
+
+    public void Dispose()
+    {
+        this.Dispose5(true);
+        System.GC.SuppressFinalize(this);
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Ixtevik.BMx.Type.AirTuner;
+
+namespace Ixtevik.BMx.Cppcli.AirTuner
+{
+    /// <summary>
+    /// Owns a native ATS handle and three sub-control wrappers. Dispose releases them together.
+    /// </summary>
+    public sealed class ArthurAtsCtrlWrapper : IArthurAtsCtrl, IDisposable
+    {
+        private unsafe delegate void AtsEventCallback(int atsEvent, int atsResult, void* pAtsEventInfo, void* conextData);
+        private unsafe NativeAtsHandle* h_ArthurAtsCtrlHandle;
+        private ICdsControlWrapper ICdsControlWrapperInner;
+        private IAtcControlWrapper atcControlWrapper;
+        private ISrControlWrapper srControlWrapperInner;
+        private bool isDisposed;
+        private AtsEventCallback atsUpdatedDelegate;
+        private GCHandle thisHandle;
+        private EventHandler<BMxAtsEventArgs> atsUpdatedHandler;
+
+        private void g_InvokeDispose()
+        {
+            this.isDisposed = true;
+            this.e_disposeShould_trackInstances();
+        }
+
+        /// <summary>
+        /// The sub-wrappers are disposed first, in the order sr, cds, atc, and then the native
+        /// handle is destroyed. Their fields are not cleared, so a repeated Dispose reaches them
+        /// again. Only the handle and thisHandle are guarded.
+        /// </summary>
+        private unsafe void e_disposeShould_trackInstances()
+        {
+            // A sub-wrapper that does not implement IDisposable is skipped.
+            var iDisposable = this.srControlWrapperInner as IDisposable;
+            if (iDisposable != null)
+                iDisposable.Dispose();
+            var cdsControlWrapper = this.ICdsControlWrapperInner as IDisposable;
+            if (cdsControlWrapper != null)
+                cdsControlWrapper.Dispose();
+            var atcDisposable = this.atcControlWrapper as IDisposable;
+            if (atcDisposable != null)
+                atcDisposable.Dispose();
+
+            {
+                var innerLocal1 = this.h_ArthurAtsCtrlHandle;
+                if (!(innerLocal1 == null)) {
+                    NativeApi.DestroyAtsCtrl(innerLocal1);
+                    this.h_ArthurAtsCtrlHandle = null;
+                }
+            }
+            if (this.thisHandle.IsAllocated)
+                this.thisHandle.Free();
+        }
+
+        public IAtcControlWrapper GetIAtcControlWrapper()
+        {
+            return this.atcControlWrapper;
+        }
+
+        public ICdsControlWrapper GetICdsControlWrapper()
+        {
+            return this.ICdsControlWrapperInner;
+        }
+
+        public ISrControlWrapper GetISrControlWrapper()
+        {
+            return this.srControlWrapperInner;
+        }
+
+        public event System.EventHandler<BMxAtsEventArgs> AtsUpdated
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+            add
+            {
+                this.atsUpdatedHandler = (EventHandler<BMxAtsEventArgs>)System.Delegate.Combine(this.atsUpdatedHandler, value);
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+            remove
+            {
+                this.atsUpdatedHandler = (EventHandler<BMxAtsEventArgs>)System.Delegate.Remove(this.atsUpdatedHandler, value);
+            }
+        }
+
+        [System.Runtime.CompilerServices.SpecialName()]
+        protected void raise_AtsUpdated(System.Object value0, BMxAtsEventArgs value1)
+        {
+            // The local copy keeps the null check and the call on the same delegate, even if a
+            // handler is removed concurrently.
+            var handlerlocal = this.atsUpdatedHandler;
+            if (!(handlerlocal == null)) {
+                handlerlocal(value0, value1);
+            }
+        }
+
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
+        protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool isDisposing)
+        {
+            // isDisposed is set only on the explicit path. Both paths run the same cleanup.
+            if (isDisposing) {
+                this.isDisposed = true;
+                this.e_disposeShould_trackInstances();
+            }
+            else {
+                this.e_disposeShould_trackInstances();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Security.Permissions;
+using Ixtevik.BMx.Cppcli.Player;
+
+internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceControl
+{
+	/// <summary>
+	/// If any field initialization throws, the base is disposed before the exception propagates, so
+	/// a half-built object does not keep the native context.
+	/// </summary>
+	public unsafe PlayerDeviceControl(NativeContextStruct* context, [MarshalAs(UnmanagedType.U1)] bool enabled, string name) : base(context)
+	{
+		this.isEnabled = enabled;
+		this.deviceName = name;
+		bool completed = false;
+		try
+		{
+			this.contents = new Dictionary<uint, PlayerContentsControl>(8);
+			this.releasedContents = new Dictionary<uint, uint>(8);
+			this.contentsLock = new object();
+			this.eventHandlers = new Dictionary<uint, DeviceEventHandler>();
+			this.eventHandlersLock = new object();
+			completed = true;
+		}
+		finally
+		{
+			bool flag = !completed;
+			if (flag)
+			{
+				base.Dispose8(true);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Moves every open content into a local copy while holding the lock, then finishes and
+	/// disposes them after the lock is released. This keeps Finish and Dispose callbacks from
+	/// running under contentsLock.
+	/// </summary>
+	private void ReleaseContents(NotifyEventArgs e)
+	{
+		Dictionary<uint, PlayerContentsControl> dictionary = this.contents;
+		bool flag = dictionary != null;
+		if (flag)
+		{
+			Dictionary<uint, PlayerContentsControl> dictionary2 = null;
+			// The Count check is done before the lock is taken, so contents added after it may be
+			// left for a later call.
+			bool flag2 = this.releasedContents != null && dictionary.Count > 0;
+			if (flag2)
+			{
+				using (ObjectLock objectLock = new ObjectLock(this.contentsLock))
+				{
+					dictionary2 = new Dictionary<uint, PlayerContentsControl>(this.contents.Count);
+					foreach (KeyValuePair<uint, PlayerContentsControl> keyValuePair in this.contents)
+					{
+						// Remembers the ContentsId of every released key. A key released again
+						// overwrites its earlier entry instead of throwing on a duplicate.
+						bool flag3 = this.releasedContents.ContainsKey(keyValuePair.Key);
+						if (flag3)
+						{
+							this.releasedContents[keyValuePair.Key] = keyValuePair.Value.ContentsId;
+						}
+						else
+						{
+							this.releasedContents.Add(keyValuePair.Key, keyValuePair.Value.ContentsId);
+						}
+						dictionary2.Add(keyValuePair.Key, keyValuePair.Value);
+					}
+					this.contents.Clear();
+				}
+			}
+			bool flag4 = dictionary2 != null;
+			if (flag4)
+			{
+				foreach (KeyValuePair<uint, PlayerContentsControl> keyValuePair2 in dictionary2)
+				{
+					// A failing Finish is ignored so that Dispose still runs and the remaining
+					// contents are still released.
+					try
+					{
+						keyValuePair2.Value.Finish(true);
+					}
+					catch (Exception)
+					{
+					}
+					bool flag5 = keyValuePair2.Value != null;
+					if (flag5)
+					{
+						keyValuePair2.Value.Dispose();
+					}
+				}
+				dictionary2.Clear();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Disposing runs Destruct first; the base is disposed in finally even if Destruct throws. The
+	/// finalizer path only disposes the base.
+	/// </summary>
+	[HandleProcessCorruptedStateExceptions]
+	protected sealed override void Dispose8([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		bool flag = disposing;
+		if (flag)
+		{
+			try
+			{
+				this.Destruct();
+			}
+			finally
+			{
+				base.Dispose8(true);
+			}
+		}
+		else
+		{
+			base.Dispose8(false);
+		}
+	}
+
+	internal const uint DefaultCapacity = 8U;
+
+	internal const uint PollIntervalMs = 100U;
+
+	internal const uint ReservedConstant = 107U;
+
+	private Dictionary<uint, PlayerContentsControl> contents;
+
+	private uint currentId;
+
+	private object contentsLock;
+
+	private Dictionary<uint, uint> releasedContents;
+
+	private Dictionary<uint, DeviceEventHandler> eventHandlers;
+
+	private object eventHandlersLock;
+
+	private bool isEnabled;
+
+	private string deviceName;
+}

@@ -1,0 +1,39 @@
+internal unsafe class UnicodeStringPointer : NativeResourceBase, System.IDisposable
+{
+    private System.IntPtr handle;
+
+    /// <summary>
+    /// Allocates an unmanaged UTF-16 copy of value and writes its address to target. That address
+    /// is only valid until this object frees it. A null value yields a zero handle and a null
+    /// target.
+    /// </summary>
+    public UnicodeStringPointer(char** target, string value)
+    {
+        System.IntPtr allocated = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(value);
+
+        this.handle = allocated;
+        *target = (char*)handle.ToPointer();
+    }
+
+    private void Free()
+    {
+        // A zero handle comes from a null string, so there is nothing to free.
+        if (handle != System.IntPtr.Zero)
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(handle);
+    }
+
+    [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose4(bool disposing)
+    {
+        if (disposing)
+            this.Free();
+        else
+            this.Free();
+    }
+
+    public void Dispose()
+    {
+        this.Dispose4(true);
+        System.GC.SuppressFinalize(this);
+    }
+}
