@@ -6,8 +6,6 @@ namespace Ixtevik.Common
     using System.Linq;
     using System.Runtime.InteropServices;
 
-    using Ixtevik.Common.Win32API;
-
     public class ClipboardUtility
     {
         /// <summary>

@@ -4,8 +4,6 @@ namespace Ixtevik.Common
     using System.Windows;
     using Microsoft.Win32.SafeHandles;
 
-    using Ixtevik.Common.Win32API;
-
     public static class DeviceUtility
     {
         /// <summary>
@@ -53,44 +51,6 @@ namespace Ixtevik.Common
                 this.x = x;
                 this.y = y;
             }
-        }
-
-        /// <summary>
-        /// ウィンドウ表示範囲におけるDPI設定取得
-        /// </summary>
-        /// <param name="window"></param>
-        /// <param name="dpiSetting"></param>
-        /// <returns></returns>
-        public static bool GetDpiSetting(Window window, out DpiSetting dpiSetting)
-        {
-            // 取得出来なかった時の初期値
-            dpiSetting = new DpiSetting(DEFAULT_DPI, DEFAULT_DPI);
-
-            // A null window falls back to the primary monitor on Windows 8.1 and later, or to the
-            // system DPI otherwise.
-            if (window == null)
-            {
-                return GetDpiSetting((Nullable<System.Windows.Rect>)null, out dpiSetting);
-            }
-
-            bool retStatus = false;
-
-            // 取得する時は、物理サイズに戻して呼出しを行う
-            System.Windows.Rect tmpRect;
-            retStatus = WindowUtility.GetWindowRectPhysical(window, out tmpRect);
-            if (retStatus == false)
-            {
-                // On any failure dpiSetting keeps 96 x 96 and false is returned.
-                return false;
-            }
-
-            retStatus = DeviceUtility.GetDpiSetting(tmpRect, out dpiSetting);
-            if (retStatus == false)
-            {
-                return false;
-            }
-
-            return true;
         }
 
         /// <summary>
@@ -173,6 +133,46 @@ namespace Ixtevik.Common
                 System.Diagnostics.Debug.WriteLine(ex);
 
                 // 取得失敗したので初期化情況で返す
+                return false;
+            }
+
+            return true;
+        }
+
+        // Declared after the Rect overload: Mono matches a call from another assembly against the
+        // overloads in order, and the WPF types of this one do not load where WPF is absent.
+        /// <summary>
+        /// ウィンドウ表示範囲におけるDPI設定取得
+        /// </summary>
+        /// <param name="window"></param>
+        /// <param name="dpiSetting"></param>
+        /// <returns></returns>
+        public static bool GetDpiSetting(Window window, out DpiSetting dpiSetting)
+        {
+            // 取得出来なかった時の初期値
+            dpiSetting = new DpiSetting(DEFAULT_DPI, DEFAULT_DPI);
+
+            // A null window falls back to the primary monitor on Windows 8.1 and later, or to the
+            // system DPI otherwise.
+            if (window == null)
+            {
+                return GetDpiSetting((Nullable<System.Windows.Rect>)null, out dpiSetting);
+            }
+
+            bool retStatus = false;
+
+            // 取得する時は、物理サイズに戻して呼出しを行う
+            System.Windows.Rect tmpRect;
+            retStatus = WindowUtility.GetWindowRectPhysical(window, out tmpRect);
+            if (retStatus == false)
+            {
+                // On any failure dpiSetting keeps 96 x 96 and false is returned.
+                return false;
+            }
+
+            retStatus = DeviceUtility.GetDpiSetting(tmpRect, out dpiSetting);
+            if (retStatus == false)
+            {
                 return false;
             }
 

@@ -3,7 +3,6 @@ namespace Ixtevik.Common.PowerManager
     using System;
     using System.ComponentModel;
     using System.Runtime.InteropServices;
-    using Ixtevik.Common.Win32API;
 
     // http://pinvoke.net/default.aspx/kernel32/POWER_REQUEST_CONTEXT.html
     public class PowerRequest : IDisposable

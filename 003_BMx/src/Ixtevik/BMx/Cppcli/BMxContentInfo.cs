@@ -303,6 +303,140 @@ namespace Ixtevik.BMx.Cppcli
         private bool m_is_container;
 
         /// <summary>
+        /// Copies everything out of the native content info, which is valid only during the
+        /// enumeration callback. Every list is created, empty when its native count is zero.
+        /// </summary>
+        internal unsafe BMxContentInfo(NativeContentInfo* info)
+        {
+            this.m_bmx_object_id = BMxContentInfo.Text(info->object_id);
+            this.m_bmx_parent_id = BMxContentInfo.Text(info->parent_id);
+            this.m_bmx_ref_id = BMxContentInfo.Text(info->ref_id);
+            this.m_upnp_class = BMxContentInfo.Text(info->upnp_class);
+            this.m_upnp_genres = new List<string>();
+            for (int i = 0; i < info->genre_count; i++)
+            {
+                this.m_upnp_genres.Add(BMxContentInfo.Text(info->genres[i]));
+            }
+            this.m_upnp_channel_name = BMxContentInfo.Text(info->channel_name);
+            this.m_upnp_channel_nr = BMxContentInfo.Text(info->channel_nr);
+            this.m_upnp_scheduled_start_time = BMxContentInfo.ToDate(info->scheduled_start_time);
+            this.m_upnp_scheduled_end_time = BMxContentInfo.ToDate(info->scheduled_end_time);
+            this.m_upnp_rating = BMxContentInfo.Text(info->rating);
+            this.m_upnp_icon = BMxContentInfo.ToUri(info->icon);
+            this.m_upnp_icon_at_arib_resolution = BMxContentInfo.Text(info->icon_arib_resolution);
+            this.m_dc_title = BMxContentInfo.Text(info->title);
+            this.m_dc_date = BMxContentInfo.ToDate(info->date);
+            this.m_dc_description = BMxContentInfo.Text(info->description);
+            this.m_dc_extra = BMxContentInfo.Text(info->extra);
+            this.m_arib_object_type = (AribObjectType)info->arib_object_type;
+            this.m_arib_long_descriptions = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < info->long_description_count; i++)
+            {
+                this.m_arib_long_descriptions.Add(new KeyValuePair<string, string>(BMxContentInfo.Text(info->long_descriptions[2 * i]), BMxContentInfo.Text(info->long_descriptions[2 * i + 1])));
+            }
+            this.m_arib_video_component_type = new List<byte>();
+            for (int i = 0; i < info->video_component_count; i++)
+            {
+                this.m_arib_video_component_type.Add(info->video_component_types[i]);
+            }
+            this.m_arib_audio_component_type = new List<AribAudioComponentType>();
+            for (int i = 0; i < info->audio_component_count; i++)
+            {
+                this.m_arib_audio_component_type.Add((AribAudioComponentType)info->audio_component_types[i]);
+            }
+            this.m_arib_copy_control_info = (CopyControlInfo)info->arib_copy_control_info;
+            this.m_arib_data_program_info = BMxContentInfo.ToFlag(info->arib_data_program_info);
+            this.m_arib_data_program_info_at_sync = BMxContentInfo.ToFlag(info->arib_data_program_info_at_sync);
+            this.m_arib_multi_view_info = BMxContentInfo.ToFlag(info->arib_multi_view_info);
+            this.m_arib_caption_info = new List<bool>();
+            for (int i = 0; i < info->caption_count; i++)
+            {
+                this.m_arib_caption_info.Add(info->caption_info[i] != 0);
+            }
+            this.m_arib_multi_e_s_info = BMxContentInfo.ToFlag(info->arib_multi_es_info);
+            this.m_arib_ca_program_info = BMxContentInfo.ToFlag(info->arib_ca_program_info);
+            this.m_arib_ca_program_info_at_price = BMxContentInfo.Text(info->ca_program_info_price);
+            this.m_arib_ca_program_info_at_available = BMxContentInfo.ToFlag(info->arib_ca_program_info_at_available);
+            this.m_air_tuner_genre_code = BMxContentInfo.Text(info->genre_code);
+            this.m_air_tuner_network_i_d = BMxContentInfo.Text(info->network_id);
+            this.m_air_tuner_transport_stream_i_d = BMxContentInfo.Text(info->transport_stream_id);
+            this.m_air_tuner_transport_stream_name = BMxContentInfo.Text(info->transport_stream_name);
+            this.m_air_tuner_service_i_d = BMxContentInfo.Text(info->service_id);
+            this.m_air_tuner_service_type = BMxContentInfo.Text(info->service_type);
+            this.m_air_tuner_ts_rmp_maker_i_d = BMxContentInfo.Text(info->ts_rmp_maker_id);
+            this.m_air_tuner_present_event_i_d = BMxContentInfo.Text(info->present_event_id);
+            this.m_air_tuner_following_event_i_d = BMxContentInfo.Text(info->following_event_id);
+            this.m_air_tuner_remote_prohibit = BMxContentInfo.Text(info->remote_prohibit);
+            this.m_upnp_signal_strength = BMxContentInfo.Text(info->signal_strength);
+            this.m_upnp_signal_locked = BMxContentInfo.ToFlag(info->upnp_signal_locked);
+            this.m_upnp_tuned = BMxContentInfo.ToFlag(info->upnp_tuned);
+            this.m_air_tuner_protection = BMxContentInfo.ToFlag(info->air_tuner_protection);
+            this.m_air_tuner_copy_count = BMxContentInfo.Text(info->copy_count);
+            this.m_air_tuner_label = BMxContentInfo.Text(info->label);
+            this.m_air_tuner_thumbnail = BMxContentInfo.ToUri(info->thumbnail);
+            this.m_air_tuner_recording_state = BMxContentInfo.ToFlag(info->air_tuner_recording_state);
+            this.m_air_tuner_recorded_state = BMxContentInfo.Text(info->recorded_state);
+            this.m_air_tuner_recorded_size = BMxContentInfo.Text(info->recorded_size);
+            this.m_air_tuner_recorded_total_size = BMxContentInfo.Text(info->recorded_total_size);
+            this.m_air_tuner_start_offset = BMxContentInfo.Text(info->start_offset);
+            this.m_air_tuner_resume_offset = BMxContentInfo.Text(info->resume_offset);
+            this.m_air_tuner_viewing_state = BMxContentInfo.Text(info->viewing_state);
+            this.m_air_tuner_relation_tag = BMxContentInfo.Text(info->relation_tag);
+            this.m_air_tuner_relation_siteu_r_i = BMxContentInfo.ToUri(info->relation_site_uri);
+            this.m_air_tuner_epg = BMxContentInfo.ToUri(info->epg);
+            this.m_bmx_res = new List<Res>();
+            for (int i = 0; i < info->res_count; i++)
+            {
+                dmx_res_t* res = info->res + i;
+                this.m_bmx_res.Add(new Res
+                {
+                    Uri = BMxContentInfo.ToUri(res->uri),
+                    ProtocolInfo = BMxContentInfo.Text(res->protocol_info),
+                    Size = res->size,
+                    Duration = BMxContentInfo.Text(res->duration),
+                    SeekAvailability = this.ToSeekAvailability(res->seek_availability),
+                });
+            }
+            this.m_is_container = info->is_container != 0;
+        }
+
+        private static unsafe string Text(sbyte* text)
+        {
+            return NativeString.ToManagedString(text, System.Text.Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// An ISO 8601 text; null stays null.
+        /// </summary>
+        private static unsafe Nullable<DateTime> ToDate(sbyte* text)
+        {
+            string value = BMxContentInfo.Text(text);
+            if (value == null)
+            {
+                return null;
+            }
+            return DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
+        }
+
+        private static unsafe Uri ToUri(sbyte* text)
+        {
+            string value = BMxContentInfo.Text(text);
+            return value == null ? null : new Uri(value, UriKind.RelativeOrAbsolute);
+        }
+
+        /// <summary>
+        /// A native flag: -1 unknown (null), 0 false, any other value true.
+        /// </summary>
+        private static Nullable<bool> ToFlag(int flag)
+        {
+            if (flag == -1)
+            {
+                return null;
+            }
+            return flag != 0;
+        }
+
+        /// <summary>
         /// Generates and obtains a CdsContainer object based on the object value of this class.
         /// </summary>
         public CdsContainer ToCdsContainer()

@@ -3,6 +3,7 @@ using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using Ixtevik.BMx.Type;
 using Ptr = System.IntPtr;
+using DeviceInfoNative = dmx_device_info_t;
 
 namespace Ixtevik.BMx.Cppcli
 {
@@ -19,6 +20,7 @@ namespace Ixtevik.BMx.Cppcli
         private DeviceEventCallback _callback;
         private GCHandle hP;
 
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private unsafe delegate void DeviceEventCallback(DeviceEventKind eventKind, DeviceInfoNative* deviceInfo, void* context);
 
         //--------
@@ -48,6 +50,20 @@ namespace Ixtevik.BMx.Cppcli
             EventHandler<DevFinderEventArgs> handler = this.hUpdated;
             if (handler != null)
                 handler(value0, value1);
+        }
+
+        //-------------
+        // constructor
+        //-------------
+        /// <summary>
+        /// Creates the native finder with Cd_DevFinderUpdatedDelegate as its callback; _callback and
+        /// hP keep the delegate and this wrapper alive while the finder may call them.
+        /// </summary>
+        private unsafe DMxDevManagerWrapper()
+        {
+            this._callback = new DeviceEventCallback(this.Cd_DevFinderUpdatedDelegate);
+            this.hP = GCHandle.Alloc(this);
+            this._p = NativeMethods.DevManager_New(Marshal.GetFunctionPointerForDelegate(this._callback), GCHandle.ToIntPtr(this.hP));
         }
 
         //----------

@@ -15,13 +15,52 @@ namespace Ixtevik.BMx.Cppcli
     /// </summary>
     public sealed class DMxPeerDeviceWrapper : IDisposable
     {
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private unsafe delegate void CdsEnumerateCallback(uint fileId, uint objId, NativeContentInfo* bMxContentInfo, void* conextData);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private unsafe delegate void UpdateNotifyCallback(void* contextData);
         private UpdateNotifyCallback updateNotifyCallback;
 
         private GCHandle thisHandle;
         private event EventHandler<EventArgs> cdsUpdatedHandler;
         internal unsafe NativeDeviceHandle* nativeDevice;
+
+        /// <summary>
+        /// Opens the native peer device of a device that the finder reported and registers onDms
+        /// for its update notifications. A failure throws as ThrowIfFailed does.
+        /// </summary>
+        public unsafe DMxPeerDeviceWrapper(BMxDevInfo deviceInfo)
+        {
+            NativeDeviceHandle* device;
+            this.updateNotifyCallback = new UpdateNotifyCallback(this.onDms);
+            this.thisHandle = GCHandle.Alloc(this);
+            NativeStatus result = NativeApi.CreatePeerDevice(deviceInfo.Udn.ToByteArray(), Marshal.GetFunctionPointerForDelegate(this.updateNotifyCallback), GCHandle.ToIntPtr(this.thisHandle), &device);
+            if (result != NativeStatus.Succeeded)
+            {
+                this.thisHandle.Free();
+                NativeApi.ThrowIfFailed(result);
+            }
+            this.nativeDevice = device;
+        }
+
+        /// <summary>
+        /// Enumerates the device's contents into container through onCdsUpdated: containers go to
+        /// foundContainers, items to foundObjects.
+        /// </summary>
+        public unsafe void EnumerateContents(ObjContainer container)
+        {
+            CdsEnumerateCallback callback = new CdsEnumerateCallback(this.onCdsUpdated);
+            GCHandle containerHandle = GCHandle.Alloc(container);
+            try
+            {
+                NativeApi.ThrowIfFailed(NativeApi.EnumerateContents(this.nativeDevice, Marshal.GetFunctionPointerForDelegate(callback), GCHandle.ToIntPtr(containerHandle)));
+            }
+            finally
+            {
+                containerHandle.Free();
+                GC.KeepAlive(callback);
+            }
+        }
 
         /// <summary>
         /// Enumeration callback. conextData must be a GCHandle to an ObjContainer that stays

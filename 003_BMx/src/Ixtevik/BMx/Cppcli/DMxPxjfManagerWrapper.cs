@@ -16,6 +16,7 @@ namespace Ixtevik.BMx.Cppcli
         /// Matches the native callback shape: an event code, an opaque context pointer and an
         /// optional entry pointer.
         /// </summary>
+        [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
         private delegate void NativeCallback(NativeEventCode eventCode, void* context, void* entry);
 
         private NativeCallback nativeCallback;
@@ -24,6 +25,16 @@ namespace Ixtevik.BMx.Cppcli
 
         private NativeManager* manager;
 
+        /// <summary>
+        /// Creates the native manager with OnNativeEvent as its callback; nativeCallback and
+        /// callbackHandle keep the delegate and this wrapper alive while the manager may call them.
+        /// </summary>
+        private DMxPxjfManagerWrapper()
+        {
+            this.nativeCallback = new NativeCallback(this.OnNativeEvent);
+            this.callbackHandle = System.Runtime.InteropServices.GCHandle.Alloc(this);
+            this.manager = NativeMethods.CreateManager(DMxPxjfManagerWrapper.defaultCount, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(this.nativeCallback), System.Runtime.InteropServices.GCHandle.ToIntPtr(this.callbackHandle));
+        }
 
         /// <summary>
         /// Turns one native event code into a single managed Updated event that carries an action
@@ -37,7 +48,7 @@ namespace Ixtevik.BMx.Cppcli
             // default.
             if (entry != null)
             {
-                args.entry = entry;
+                args.entry = *(int*)entry;
             }
 
             switch (eventCode)

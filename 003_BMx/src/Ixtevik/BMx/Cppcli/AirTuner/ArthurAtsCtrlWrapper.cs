@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
@@ -11,6 +13,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
     /// </summary>
     public sealed class ArthurAtsCtrlWrapper : IArthurAtsCtrl, IDisposable
     {
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private unsafe delegate void AtsEventCallback(int atsEvent, int atsResult, void* pAtsEventInfo, void* conextData);
         private unsafe NativeAtsHandle* h_ArthurAtsCtrlHandle;
         private ICdsControlWrapper ICdsControlWrapperInner;
@@ -20,6 +23,69 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         private AtsEventCallback atsUpdatedDelegate;
         private GCHandle thisHandle;
         private EventHandler<BMxAtsEventArgs> atsUpdatedHandler;
+
+        /// <summary>
+        /// Creates the native ATS control of the device, registers atsUpdatedDelegate for its
+        /// events, and wraps the control's ATC, CDS and SR sub-controls. A failure throws as
+        /// ThrowIfFailed does.
+        /// </summary>
+        internal unsafe ArthurAtsCtrlWrapper(NativeDeviceHandle* device)
+        {
+            NativeAtsHandle* ats;
+            this.atsUpdatedDelegate = new AtsEventCallback(this.OnAtsEvent);
+            this.thisHandle = GCHandle.Alloc(this);
+            NativeStatus result = NativeApi.CreateAtsCtrl(device, Marshal.GetFunctionPointerForDelegate(this.atsUpdatedDelegate), GCHandle.ToIntPtr(this.thisHandle), &ats);
+            if (result != NativeStatus.Succeeded)
+            {
+                this.thisHandle.Free();
+                NativeApi.ThrowIfFailed(result);
+            }
+            this.h_ArthurAtsCtrlHandle = ats;
+            this.atcControlWrapper = new CAtcControlWrapper(NativeApi.GetAtcControl(ats));
+            this.ICdsControlWrapperInner = new CCdsControlWrapper(NativeApi.GetCdsControl(ats));
+            this.srControlWrapperInner = new CSrControlWrapper(NativeApi.GetSrControl(ats));
+        }
+
+        /// <summary>
+        /// Turns a native ATS event into AtsUpdated. The event info holds the Args that
+        /// BMxAtsEventArgs lists for the event (int32, int32 for bool, uint32 x3 or x4, int64 x2,
+        /// int64); any other event carries atsResult as its one int.
+        /// </summary>
+        private unsafe void OnAtsEvent(int atsEvent, int atsResult, void* pAtsEventInfo, void* conextData)
+        {
+            List<object> args = new List<object>();
+            switch ((DTVEvent)atsEvent)
+            {
+                case DTVEvent.BMxATS_SSSPEED:
+                case DTVEvent.BMxATS_VOLUME:
+                case DTVEvent.BMxATS_SRVC_CHANGE:
+                case DTVEvent.BMxATS_SRVC_CHANGE_RESULT:
+                    args.Add(*(int*)pAtsEventInfo);
+                    break;
+                case DTVEvent.BMxATS_MUTE:
+                    args.Add(*(int*)pAtsEventInfo != 0);
+                    break;
+                case DTVEvent.BMxATS_SRVC_STATUS:
+                case DTVEvent.BMxATS_RECVIEW_STATUS:
+                    int count = (DTVEvent)atsEvent == DTVEvent.BMxATS_SRVC_STATUS ? 3 : 4;
+                    for (int i = 0; i < count; i++)
+                    {
+                        args.Add(((uint*)pAtsEventInfo)[i]);
+                    }
+                    break;
+                case DTVEvent.BMxATS_RECVIEW_RESUME:
+                    args.Add(((long*)pAtsEventInfo)[0]);
+                    args.Add(((long*)pAtsEventInfo)[1]);
+                    break;
+                case DTVEvent.BMxATS_CURRENTTIME_CHANGE:
+                    args.Add(*(long*)pAtsEventInfo);
+                    break;
+                default:
+                    args.Add(atsResult);
+                    break;
+            }
+            this.raise_AtsUpdated(this, new BMxAtsEventArgs((DTVEvent)atsEvent, new ReadOnlyCollection<object>(args)));
+        }
 
         private void g_InvokeDispose()
         {

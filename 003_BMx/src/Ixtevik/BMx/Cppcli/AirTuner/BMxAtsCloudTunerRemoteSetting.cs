@@ -91,7 +91,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         /// コンストラクタ
         /// </summary>
         /// <param name="setting"></param>
-        public unsafe BMxAtsCloudTunerRemoteSetting(CloudTunerRemoteSettingNative* setting)
+        internal unsafe BMxAtsCloudTunerRemoteSetting(CloudTunerRemoteSettingNative* setting)
         {
             Encoding enc = Encoding.UTF8;
 

@@ -23,7 +23,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         /// コンストラクタ
         /// </summary>
         /// <param name="account"></param>
-        public unsafe BMxAtsCloudTunerXmppAccontInfo(CloudTunerXmppAccountNative* account)
+        internal unsafe BMxAtsCloudTunerXmppAccontInfo(CloudTunerXmppAccountNative* account)
         {
             Encoding enc = Encoding.UTF8;
 

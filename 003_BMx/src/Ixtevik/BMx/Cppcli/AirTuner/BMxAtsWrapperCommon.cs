@@ -27,10 +27,10 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         {
             // Three values are read as ints at byte offsets 24, 28 and 32 and cast with no range
             // check. An unknown code becomes an unnamed enum value.
-            this.display = (BMxAtsAutoDisplayMessageDisplay)*(int*)((nint)autoDisplayMessageStruct + 24);
-            this.horizontalPosition = (BMxAtsAutoDisplayMessageHorizontalPosition)*(int*)((nint)autoDisplayMessageStruct + 28);
-            this.verticalPosition = (BMxAtsAutoDisplayMessageVerticalPosition)*(int*)
-                                ((nint)autoDisplayMessageStruct + 32);
+            this.display = (BMxAtsAutoDisplayMessageDisplay)(*(int*)((nint)autoDisplayMessageStruct + 24));
+            this.horizontalPosition = (BMxAtsAutoDisplayMessageHorizontalPosition)(*(int*)((nint)autoDisplayMessageStruct + 28));
+            this.verticalPosition = (BMxAtsAutoDisplayMessageVerticalPosition)(*(int*)
+                                ((nint)autoDisplayMessageStruct + 32));
             sbyte* innerTp;
             // The int at offset 20 is compared as unsigned. At 16 or more, the pointer-sized field
             // at offset 0 holds the address of the text. Below 16, the text lies inline starting

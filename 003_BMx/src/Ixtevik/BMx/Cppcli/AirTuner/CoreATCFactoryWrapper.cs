@@ -8,7 +8,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner {
         /// must stay alive for as long as the control is in use.
         /// </summary>
         public static unsafe IArthurAtsCtrl CreateArthur(DMxPeerDeviceWrapper deviceWrapper) {
-            return new ArthurAtsCtrlWrapper(deviceWrapper.d);
+            return new ArthurAtsCtrlWrapper(deviceWrapper.nativeDevice);
         }
 
         /// <summary>
