@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Ixtevik.Tests.BMx
 {
+    [Collection("BMxSdk")]
     public class CloudTunerSettingsTests
     {
         // A parameter becomes a mask and TCP text and reads back from them; auto and disabled
