@@ -220,9 +220,7 @@ internal static unsafe class Helpers
         {
             return null;
         }
-        byte[] bytes = new byte[NativeString.Length(text)];
-        Marshal.Copy((IntPtr)text, bytes, 0, bytes.Length);
-        return bytes;
+        return Ixtevik.BMx.Cppcli.Common.ToArray((byte*)text, NativeString.Length(text));
     }
 }
 
