@@ -9,10 +9,10 @@ namespace Ixtevik.Common
     public class ClipboardUtility
     {
         /// <summary>
-        /// Next window in the viewer chain, as returned by SetClipboardViewer. One static value
-        /// serves every registered handle, so each registration replaces it.
+        /// Next window in the viewer chain of each registered handle, as returned by
+        /// SetClipboardViewer.
         /// </summary>
-        private static IntPtr chainHandle = IntPtr.Zero;
+        private static Dictionary<IntPtr, IntPtr> chainHandles = new Dictionary<IntPtr, IntPtr>();
 
         /// <summary>
         /// Keeps a handle from being inserted into the chain twice; RemoveFromClipboardChain only
@@ -42,7 +42,7 @@ namespace Ixtevik.Common
                 registeredHandles.Add(handle);
 
                 // クリップボードビューワーとして登録し、クリップボードチェーンのビューワーを得る
-                chainHandle = Win32API.SetClipboardViewer(handle);
+                chainHandles[handle] = Win32API.SetClipboardViewer(handle);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Ixtevik.Common
                 registeredHandles.Remove(handle);
 
                 // クリップボードチェーンから削除する
-                Win32API.ChangeClipboardChain(handle, chainHandle);
+                Win32API.ChangeClipboardChain(handle, chainHandles[handle]);
             }
         }
 
@@ -75,6 +75,8 @@ namespace Ixtevik.Common
         /// <param name="viewerSize">ビューワーの表示サイズ</param>
         public static void CheckClipboard(IntPtr handle, uint msg, IntPtr wParam, IntPtr lParam, System.Drawing.Size viewerSize)
         {
+            IntPtr chainHandle;
+            chainHandles.TryGetValue(handle, out chainHandle);
             switch (msg)
             {
                 // In WM_CHANGECBCHAIN, wParam is the window leaving the chain and lParam its
@@ -86,7 +88,7 @@ namespace Ixtevik.Common
                     if (wParam == chainHandle)
                     {
                         // 次のビューワーのハンドルを格納する
-                        chainHandle = lParam;
+                        chainHandles[handle] = lParam;
                     }
                     else if (chainHandle != IntPtr.Zero && handle != chainHandle)
                     {

@@ -16,9 +16,12 @@ internal unsafe class BStringPointer : NativeResourceBase, System.IDisposable
 
     private void Free()
     {
-        // A zero handle comes from a null string, so FreeBSTR is skipped.
+        // A zero handle comes from a null string or an earlier Free, so FreeBSTR is skipped.
         if (handle != System.IntPtr.Zero)
+        {
             System.Runtime.InteropServices.Marshal.FreeBSTR(handle);
+            handle = System.IntPtr.Zero;
+        }
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

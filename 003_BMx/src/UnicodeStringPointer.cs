@@ -17,9 +17,12 @@ internal unsafe class UnicodeStringPointer : NativeResourceBase, System.IDisposa
 
     private void Free()
     {
-        // A zero handle comes from a null string, so there is nothing to free.
+        // A zero handle comes from a null string or an earlier Free, so there is nothing to free.
         if (handle != System.IntPtr.Zero)
+        {
             System.Runtime.InteropServices.Marshal.FreeHGlobal(handle);
+            handle = System.IntPtr.Zero;
+        }
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

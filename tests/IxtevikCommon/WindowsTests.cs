@@ -49,13 +49,18 @@ namespace Ixtevik.Tests.IxtevikCommon
         [Fact]
         public void ClipboardViewerClearsItsScreenshotsAndPassesMessagesOn()
         {
-            IntPtr viewer = (IntPtr)0x1001, next = (IntPtr)0x1002, later = (IntPtr)0x1003;
+            IntPtr viewer = (IntPtr)0x1001, next = (IntPtr)0x1002, later = (IntPtr)0x1003, second = (IntPtr)0x1004;
             var received = new List<string>();
             WndProc nextProc = (h, m, w, l) => { received.Add(m + ":" + w + ":" + l); return IntPtr.Zero; };
+            WndProc viewerProc = (h, m, w, l) => { ClipboardUtility.CheckClipboard(h, m, w, l, new System.Drawing.Size(800, 600)); return IntPtr.Zero; };
             stub_set_window_proc(next, nextProc);
+            stub_set_window_proc(viewer, viewerProc);
+            stub_set_window_proc(second, viewerProc);
             SetMonitors(new[] { 0, 0, 1920, 1080, 96 }, new[] { -1280, 0, 0, 1024, 96 });
 
+            // Two viewers of this process, each with its own next viewer: viewer, second, next.
             SetClipboardViewer(next);
+            ClipboardUtility.InitClipboardViewer(second);
             ClipboardUtility.InitClipboardViewer(viewer);
             ClipboardUtility.InitClipboardViewer(viewer);
 
@@ -66,14 +71,15 @@ namespace Ixtevik.Tests.IxtevikCommon
 
             ClipboardUtility.CheckClipboard(viewer, WM_CHANGECBCHAIN, later, next, new System.Drawing.Size(800, 600));
             Assert.Equal("781:4099:4098", received[3]);
-            ClipboardUtility.CheckClipboard(viewer, WM_CHANGECBCHAIN, next, later, new System.Drawing.Size(800, 600));
-            Assert.Equal(4, received.Count);           // the next viewer left: the viewer links to its successor
 
-            // Leaving makes the chain's first viewer, now the next one, get WM_CHANGECBCHAIN.
+            // The second viewer leaves with its own successor: the viewer links to next.
+            ClipboardUtility.RemoveFromClipboardChain(second);
+            Assert.Equal(4, received.Count);
             ClipboardUtility.RemoveFromClipboardChain(viewer);
-            Assert.Equal("781:4097:4099", received[4]);
+            Assert.Equal("781:4097:4098", received[4]);
             Assert.Equal(next, SetClipboardViewer(later));
             GC.KeepAlive(nextProc);
+            GC.KeepAlive(viewerProc);
         }
 
         [Fact]

@@ -210,6 +210,12 @@ namespace Ixtevik.Common.PowerManager
                 Marshal.FreeHGlobal(recipient);
             }
 
+            if (success != ERROR_SUCCESS)
+            {
+                // Nothing was registered: the handle is released so that a retry allocates anew.
+                this.delegateHandle_.Free();
+            }
+
             return (success == ERROR_SUCCESS);
         }
 
@@ -219,7 +225,15 @@ namespace Ixtevik.Common.PowerManager
         public void Stop()
         {
             // Each step checks its own state, so Stop can run before Start or more than once with
-            // no effect.
+            // no effect. The callback is unregistered first, so native code never calls a released
+            // delegate.
+            if (this.registrationHandle_ != IntPtr.Zero)
+            {
+                PowerUnregisterSuspendResumeNotification(this.registrationHandle_);
+                // Cleared so Start can register again.
+                this.registrationHandle_ = IntPtr.Zero;
+            }
+
             if (this.delegateHandle_.IsAllocated == true)
             {
                 delegateHandle_.Free();
@@ -228,13 +242,6 @@ namespace Ixtevik.Common.PowerManager
             if (this.nativeCallback_ != null)
             {
                 this.nativeCallback_ = null;
-            }
-
-            if (this.registrationHandle_ != IntPtr.Zero)
-            {
-                PowerUnregisterSuspendResumeNotification(this.registrationHandle_);
-                // Cleared so Start can register again.
-                this.registrationHandle_ = IntPtr.Zero;
             }
         }
 

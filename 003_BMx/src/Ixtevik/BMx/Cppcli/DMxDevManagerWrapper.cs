@@ -163,6 +163,7 @@ namespace Ixtevik.BMx.Cppcli
             // A nonzero status is a native result object that has to be deleted here, and the
             // caller gets no error back.
             status = NativeMethods.ProbeDevice(this._p, address, prefixLength, DevFinderIntarvalSec, airTunerFlag);
+            Marshal.FreeHGlobal(addressPtr);
             if (status != 0)
             {
                 NativeMethods.BMxResultValue_Delete(status);
@@ -188,6 +189,7 @@ namespace Ixtevik.BMx.Cppcli
             byte prefixLength = (byte)addressInfo.PrefixLength;
             // This searches once and always passes 1 where StartFinding passes the tuner flag.
             status = NativeMethods.ProbeDeviceOnly1th(this._p, address, prefixLength, DevFinderIntarvalSec, 1);
+            Marshal.FreeHGlobal(addressPtr);
             if (status != 0)
             {
                 NativeMethods.BMxResultValue_Delete(status);

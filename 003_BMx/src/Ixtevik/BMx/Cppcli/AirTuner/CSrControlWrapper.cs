@@ -230,6 +230,8 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         {
             if (disposing)
             {
+                // ネイティブ側でのクラスインスタンスを先に破棄し、コールバックを止める。
+                DisposeNativeObject();
                 DisposeManagedResource();   // マネージ部でnewされたオブジェクトを破棄。
             }
             else

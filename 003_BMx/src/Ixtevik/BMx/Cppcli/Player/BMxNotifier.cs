@@ -60,9 +60,16 @@ internal sealed unsafe partial class PlayerEventDispatcher : System.IDisposable
         {
             // A timeout of -1 waits indefinitely for the reader lock.
             this.syncLock.AcquireReaderLock(-1);
-            this.notifyHandlers(this, e);
-            if (this.syncLock.IsReaderLockHeld)
-                this.syncLock.ReleaseReaderLock();
+            try
+            {
+                if (this.notifyHandlers != null)
+                    this.notifyHandlers(this, e);
+            }
+            finally
+            {
+                if (this.syncLock.IsReaderLockHeld)
+                    this.syncLock.ReleaseReaderLock();
+            }
         }
     }
 
