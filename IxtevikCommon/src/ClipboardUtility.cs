@@ -156,8 +156,7 @@ namespace Ixtevik.Common
                                     // An image exactly the size of the rectangle around all
                                     // monitors is also cleared, e.g. two 1920x1080 monitors side
                                     // by side give 3840x1080.
-                                    bool get_status = GetDisplaySize(ref width, ref height);
-                                    if (get_status == true)
+                                    if (GetDisplaySize(ref width, ref height))
                                     {
                                         // 画面サイズ分フルで切り取った場合の処理
                                         if (width == img.Width && height == img.Height)

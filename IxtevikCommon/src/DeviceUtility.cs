@@ -76,10 +76,9 @@ namespace Ixtevik.Common
 
                     if (rect != null)
                     {
-                        var rectValue = rect.Value;
                         // Coordinates are truncated toward zero, e.g. 10.7 becomes 10 and -10.7
                         // becomes -10.
-                        Win32API.RECT tmpRect = new Win32API.RECT((int)rectValue.Left, (int)rect.Value.Top, (int)rect.Value.Right, (int)rect.Value.Bottom);
+                        Win32API.RECT tmpRect = new Win32API.RECT((int)rect.Value.Left, (int)rect.Value.Top, (int)rect.Value.Right, (int)rect.Value.Bottom);
                         // NEAREST still finds a monitor for a rectangle that is partly or wholly
                         // off screen.
                         monitor = Win32API.MonitorFromRect(ref tmpRect, Win32API.MonitorDefaultTo.MONITOR_DEFAULTTONEAREST);

@@ -165,7 +165,7 @@ namespace Ixtevik.Common.PowerManager
         /// <summary>
         /// Win32APIのイベントハンドラを起動する
         /// </summary>
-        public unsafe bool Start()
+        public bool Start()
         {
             // Already registered: returns false without allocating another callback.
             if (this.registrationHandle_ != IntPtr.Zero)
@@ -175,7 +175,7 @@ namespace Ixtevik.Common.PowerManager
 
             const uint FAILED = 0xFFFFFFFF;
             // Preset to FAILED so the exception path also returns false.
-            uint success = 0xFFFFFFFF;
+            uint result = FAILED;
 
             // The delegate is kept in a field and held by a GCHandle so the GC cannot collect it
             // while native code holds its function pointer; Stop releases both.
@@ -183,11 +183,10 @@ namespace Ixtevik.Common.PowerManager
 
             // ポインタ退避
             delegateHandle_ = GCHandle.Alloc(this.nativeCallback_);
-            IntPtr pCBak = Marshal.GetFunctionPointerForDelegate(this.nativeCallback_);
 
             // コールバック情報として登録
             DEVICE_NOTIFY_SUBSCRIBE_PARAMETERS notificationSettings = new DEVICE_NOTIFY_SUBSCRIBE_PARAMETERS();
-            notificationSettings.Callback = (IntPtr)pCBak.ToPointer();
+            notificationSettings.Callback = Marshal.GetFunctionPointerForDelegate(this.nativeCallback_);
             notificationSettings.Context = IntPtr.Zero;
 
             // OSAPI組込み用にポインタ情報に入れ込む
@@ -198,11 +197,11 @@ namespace Ixtevik.Common.PowerManager
             {
                 // Flag 2 (DEVICE_NOTIFY_CALLBACK) makes the API treat the recipient as these
                 // subscribe parameters and call Callback with Context as its first argument.
-                success = PowerRegisterSuspendResumeNotification(DEVICE_NOTIFY_CALLBACK, ref notificationSettings, ref this.registrationHandle_);
+                result = PowerRegisterSuspendResumeNotification(DEVICE_NOTIFY_CALLBACK, ref notificationSettings, ref this.registrationHandle_);
             }
             catch (System.Exception)
             {
-                success = FAILED;
+                result = FAILED;
             }
             finally
             {
@@ -210,13 +209,13 @@ namespace Ixtevik.Common.PowerManager
                 Marshal.FreeHGlobal(recipient);
             }
 
-            if (success != ERROR_SUCCESS)
+            if (result != ERROR_SUCCESS)
             {
                 // Nothing was registered: the handle is released so that a retry allocates anew.
                 this.delegateHandle_.Free();
             }
 
-            return (success == ERROR_SUCCESS);
+            return (result == ERROR_SUCCESS);
         }
 
         /// <summary>
