@@ -2,7 +2,6 @@ using System;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using Ixtevik.BMx.Type;
-using Ptr = System.IntPtr;
 using DeviceInfoNative = dmx_device_info_t;
 
 namespace Ixtevik.BMx.Cppcli
@@ -12,13 +11,13 @@ namespace Ixtevik.BMx.Cppcli
         private static DMxDevManagerWrapper cInstance = null;
         private static int DevFinderIntarvalSec = 30;
 
-        private unsafe FinderHandle* _p;
+        private unsafe FinderHandle* finder;
         /// <summary>
         /// A delegate that native code can call must stay referenced here, or the collector may
         /// reclaim it.
         /// </summary>
         private DeviceEventCallback _callback;
-        private GCHandle hP;
+        private GCHandle thisHandle;
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private unsafe delegate void DeviceEventCallback(DeviceEventKind eventKind, DeviceInfoNative* deviceInfo, void* context);
@@ -43,13 +42,13 @@ namespace Ixtevik.BMx.Cppcli
             }
         }
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_Updated(System.Object value0, Ixtevik.BMx.Cppcli.DevFinderEventArgs value1)
+        protected void raise_Updated(System.Object sender, Ixtevik.BMx.Cppcli.DevFinderEventArgs e)
         {
             // Copying the handler to a local keeps an unsubscribe between the null check and the
             // call from clearing it.
             EventHandler<DevFinderEventArgs> handler = this.hUpdated;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
 
         //-------------
@@ -57,13 +56,13 @@ namespace Ixtevik.BMx.Cppcli
         //-------------
         /// <summary>
         /// Creates the native finder with Cd_DevFinderUpdatedDelegate as its callback; _callback and
-        /// hP keep the delegate and this wrapper alive while the finder may call them.
+        /// thisHandle keep the delegate and this wrapper alive while the finder may call them.
         /// </summary>
         private unsafe DMxDevManagerWrapper()
         {
             this._callback = new DeviceEventCallback(this.Cd_DevFinderUpdatedDelegate);
-            this.hP = GCHandle.Alloc(this);
-            this._p = NativeMethods.DevManager_New(Marshal.GetFunctionPointerForDelegate(this._callback), GCHandle.ToIntPtr(this.hP));
+            this.thisHandle = GCHandle.Alloc(this);
+            this.finder = NativeMethods.DevManager_New(Marshal.GetFunctionPointerForDelegate(this._callback), GCHandle.ToIntPtr(this.thisHandle));
         }
 
         //----------
@@ -123,21 +122,19 @@ namespace Ixtevik.BMx.Cppcli
         }
         private unsafe void _Dispose()
         {
-            FinderHandle* handle;
-            if (this._p != null)
+            if (this.finder != null)
             {
-                // Free runs before Delete, and _p is cleared afterwards so that a second dispose
+                // Free runs before Delete, and finder is cleared afterwards so that a second dispose
                 // skips both native calls.
-                handle = this._p;
-                NativeMethods.DevManager_Free(handle);
-                NativeMethods.DevManager_Delete(this._p);
-                this._p = null;
+                NativeMethods.DevManager_Free(this.finder);
+                NativeMethods.DevManager_Delete(this.finder);
+                this.finder = null;
             }
             // The guard lets a repeated dispose pass, because freeing a GCHandle that is not
             // allocated throws.
-            if (this.hP.IsAllocated)
+            if (this.thisHandle.IsAllocated)
             {
-                this.hP.Free();
+                this.thisHandle.Free();
             }
         }
 
@@ -147,7 +144,7 @@ namespace Ixtevik.BMx.Cppcli
             NativeStatus status;
             byte prefixLength;
             sbyte* address;
-            Ptr addressPtr;
+            IntPtr addressPtr;
             if (airTunerOnly == true)
             {
                 airTunerFlag = 1;
@@ -162,9 +159,9 @@ namespace Ixtevik.BMx.Cppcli
             prefixLength = (byte)addressInfo.PrefixLength;
             // A nonzero status is a native result object that has to be deleted here, and the
             // caller gets no error back.
-            status = NativeMethods.ProbeDevice(this._p, address, prefixLength, DevFinderIntarvalSec, airTunerFlag);
+            status = NativeMethods.ProbeDevice(this.finder, address, prefixLength, DevFinderIntarvalSec, airTunerFlag);
             Marshal.FreeHGlobal(addressPtr);
-            if (status != 0)
+            if (status != NativeStatus.Succeeded)
             {
                 NativeMethods.BMxResultValue_Delete(status);
             }
@@ -172,8 +169,8 @@ namespace Ixtevik.BMx.Cppcli
 
         public unsafe void StopFinding()
         {
-            NativeStatus status = NativeMethods.StopProbing(this._p);
-            if (status != 0)
+            NativeStatus status = NativeMethods.StopProbing(this.finder);
+            if (status != NativeStatus.Succeeded)
             {
                 NativeMethods.BMxResultValue_Delete(status);
             }
@@ -182,15 +179,15 @@ namespace Ixtevik.BMx.Cppcli
         public unsafe void PseudoStartFinding(UnicastIPAddressInformation addressInfo)
         {
             NativeStatus status;
-            Ptr addressPtr;
+            IntPtr addressPtr;
             sbyte* address;
             addressPtr = Marshal.StringToHGlobalAnsi(addressInfo.Address.ToString());
             address = (sbyte*)addressPtr.ToPointer();
             byte prefixLength = (byte)addressInfo.PrefixLength;
             // This searches once and always passes 1 where StartFinding passes the tuner flag.
-            status = NativeMethods.ProbeDeviceOnly1th(this._p, address, prefixLength, DevFinderIntarvalSec, 1);
+            status = NativeMethods.ProbeDeviceOnly1th(this.finder, address, prefixLength, DevFinderIntarvalSec, 1);
             Marshal.FreeHGlobal(addressPtr);
-            if (status != 0)
+            if (status != NativeStatus.Succeeded)
             {
                 NativeMethods.BMxResultValue_Delete(status);
             }
@@ -200,10 +197,10 @@ namespace Ixtevik.BMx.Cppcli
         // destructor
         //-----------
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both branches end in _Dispose, so both release the native engine in the same way.
-            if (A_0)
+            if (disposing)
             {
                 this._Dispose();
             }

@@ -69,8 +69,7 @@ namespace Ixtevik.BMx.Cppcli
         private unsafe void onCdsUpdated(uint fileId, uint objId, NativeContentInfo* bMxContentInfo, void* conextData)
         {
             CdsContainer container;
-            var innerGcHandle = new IntPtr(conextData);
-            var gcHandle = System.Runtime.InteropServices.GCHandle.FromIntPtr(innerGcHandle);
+            var gcHandle = System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(conextData));
             ObjContainer objContainer;
             objContainer = (ObjContainer)gcHandle.Target;
             container = new BMxContentInfo(bMxContentInfo).ToCdsContainer();
@@ -90,12 +89,11 @@ namespace Ixtevik.BMx.Cppcli
         /// </summary>
         private unsafe void onDms(void* contextData)
         {
-            var eventArgs = EventArgs.Empty;
             // Copied to a local so that a concurrent remove cannot null the field between the
             // check and the call.
-            var handlerlocal = this.cdsUpdatedHandler;
-            if (!(handlerlocal == null)) {
-                handlerlocal(this, eventArgs);
+            var handler = this.cdsUpdatedHandler;
+            if (handler != null) {
+                handler(this, EventArgs.Empty);
             }
         }
 
@@ -114,26 +112,26 @@ namespace Ixtevik.BMx.Cppcli
         }
 
         [System.Runtime.CompilerServices.SpecialName()]
-        protected void raise_CdsUpdated(System.Object value0, System.EventArgs value1)
+        protected void raise_CdsUpdated(System.Object sender, System.EventArgs e)
         {
-            var handlerlocal = this.cdsUpdatedHandler;
-            if (!(handlerlocal == null)) {
-                handlerlocal(value0, value1);
+            var handler = this.cdsUpdatedHandler;
+            if (handler != null) {
+                handler(sender, e);
             }
         }
 
         private void g_InvokeDispose()
         {
-            this.e_disposeShould_trackInstances();
+            this.ReleaseResources();
         }
 
-        private unsafe void e_disposeShould_trackInstances()
+        private unsafe void ReleaseResources()
         {
             // Both native calls receive the same pointer. Clearing it afterwards makes a second
             // Dispose skip them.
-            var handle_locl = this.nativeDevice;
-            if (!(handle_locl == null)) {
-                NativeApi.DestroyPeerDevice(handle_locl);
+            var device = this.nativeDevice;
+            if (device != null) {
+                NativeApi.DestroyPeerDevice(device);
                 NativeApi.DeletePeerDevice(this.nativeDevice);
                 this.nativeDevice = null;
             }
@@ -148,14 +146,14 @@ namespace Ixtevik.BMx.Cppcli
         {
             NativeStatus result;
             {
-                int innerLocal1;
+                int registeredFlag;
                 // The native side takes an int flag: 1 for registered, 0 otherwise.
                 if (isRegistered) {
-                    innerLocal1 = 1;
+                    registeredFlag = 1;
                 } else {
-                    innerLocal1 = 0;
+                    registeredFlag = 0;
                 }
-                result = NativeApi.SetRegistrateStatus(this.nativeDevice, innerLocal1);
+                result = NativeApi.SetRegistrateStatus(this.nativeDevice, registeredFlag);
             }
             // Two statuses map to their own exception types. Every other non-success status goes
             // to ThrowIfFailed.
@@ -180,7 +178,7 @@ namespace Ixtevik.BMx.Cppcli
             if (isDisposing)
                 g_InvokeDispose();
             else {
-                e_disposeShould_trackInstances();
+                ReleaseResources();
             }
         }
 

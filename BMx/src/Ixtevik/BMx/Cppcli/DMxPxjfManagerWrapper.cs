@@ -241,15 +241,15 @@ namespace Ixtevik.BMx.Cppcli
 
 
 
-            NativeStatus errInit = NativeMethods.StartTunnel(this.manager, Idarry, Idlength, usernamearry, usernamelength, 0, number);
+            NativeStatus status = NativeMethods.StartTunnel(this.manager, Idarry, Idlength, usernamearry, usernamelength, 0, number);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(IdarryPoint);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(usernamePoint);
 
             // Start failures go to ReportError instead of being thrown, so the caller cannot tell
             // from this method whether the start was accepted.
-            if (errInit != NativeStatus.BMX_NO_ERROR)
+            if (status != NativeStatus.BMX_NO_ERROR)
             {
-                NativeMethods.ReportError(errInit);
+                NativeMethods.ReportError(status);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private unsafe delegate void AtsEventCallback(int atsEvent, int atsResult, void* pAtsEventInfo, void* conextData);
         private unsafe NativeAtsHandle* h_ArthurAtsCtrlHandle;
-        private ICdsControlWrapper ICdsControlWrapperInner;
+        private ICdsControlWrapper cdsControlWrapperInner;
         private IAtcControlWrapper atcControlWrapper;
         private ISrControlWrapper srControlWrapperInner;
         private bool isDisposed;
@@ -42,7 +42,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
             }
             this.h_ArthurAtsCtrlHandle = ats;
             this.atcControlWrapper = new CAtcControlWrapper(NativeApi.GetAtcControl(ats));
-            this.ICdsControlWrapperInner = new CCdsControlWrapper(NativeApi.GetCdsControl(ats));
+            this.cdsControlWrapperInner = new CCdsControlWrapper(NativeApi.GetCdsControl(ats));
             this.srControlWrapperInner = new CSrControlWrapper(NativeApi.GetSrControl(ats));
         }
 
@@ -90,7 +90,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         private void g_InvokeDispose()
         {
             this.isDisposed = true;
-            this.e_disposeShould_trackInstances();
+            this.ReleaseResources();
         }
 
         /// <summary>
@@ -98,23 +98,23 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         /// handle is destroyed. Their fields are not cleared, so a repeated Dispose reaches them
         /// again. Only the handle and thisHandle are guarded.
         /// </summary>
-        private unsafe void e_disposeShould_trackInstances()
+        private unsafe void ReleaseResources()
         {
             // A sub-wrapper that does not implement IDisposable is skipped.
-            var iDisposable = this.srControlWrapperInner as IDisposable;
-            if (iDisposable != null)
-                iDisposable.Dispose();
-            var cdsControlWrapper = this.ICdsControlWrapperInner as IDisposable;
-            if (cdsControlWrapper != null)
-                cdsControlWrapper.Dispose();
+            var srDisposable = this.srControlWrapperInner as IDisposable;
+            if (srDisposable != null)
+                srDisposable.Dispose();
+            var cdsDisposable = this.cdsControlWrapperInner as IDisposable;
+            if (cdsDisposable != null)
+                cdsDisposable.Dispose();
             var atcDisposable = this.atcControlWrapper as IDisposable;
             if (atcDisposable != null)
                 atcDisposable.Dispose();
 
             {
-                var innerLocal1 = this.h_ArthurAtsCtrlHandle;
-                if (!(innerLocal1 == null)) {
-                    NativeApi.DestroyAtsCtrl(innerLocal1);
+                var handle = this.h_ArthurAtsCtrlHandle;
+                if (handle != null) {
+                    NativeApi.DestroyAtsCtrl(handle);
                     this.h_ArthurAtsCtrlHandle = null;
                 }
             }
@@ -129,7 +129,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
 
         public ICdsControlWrapper GetICdsControlWrapper()
         {
-            return this.ICdsControlWrapperInner;
+            return this.cdsControlWrapperInner;
         }
 
         public ISrControlWrapper GetISrControlWrapper()
@@ -152,13 +152,13 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         }
 
         [System.Runtime.CompilerServices.SpecialName()]
-        protected void raise_AtsUpdated(System.Object value0, BMxAtsEventArgs value1)
+        protected void raise_AtsUpdated(System.Object sender, BMxAtsEventArgs e)
         {
             // The local copy keeps the null check and the call on the same delegate, even if a
             // handler is removed concurrently.
-            var handlerlocal = this.atsUpdatedHandler;
-            if (!(handlerlocal == null)) {
-                handlerlocal(value0, value1);
+            var handler = this.atsUpdatedHandler;
+            if (handler != null) {
+                handler(sender, e);
             }
         }
 
@@ -168,10 +168,10 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
             // isDisposed is set only on the explicit path. Both paths run the same cleanup.
             if (isDisposing) {
                 this.isDisposed = true;
-                this.e_disposeShould_trackInstances();
+                this.ReleaseResources();
             }
             else {
-                this.e_disposeShould_trackInstances();
+                this.ReleaseResources();
             }
         }
 
