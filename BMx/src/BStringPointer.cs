@@ -8,9 +8,7 @@ internal unsafe class BStringPointer : NativeResourceBase, System.IDisposable
     /// </summary>
     public BStringPointer(char** target, string value)
     {
-        System.IntPtr allocated = System.Runtime.InteropServices.Marshal.StringToBSTR(value);
-
-        this.handle = allocated;
+        this.handle = System.Runtime.InteropServices.Marshal.StringToBSTR(value);
         *target = (char*)handle.ToPointer();
     }
 
@@ -25,7 +23,7 @@ internal unsafe class BStringPointer : NativeResourceBase, System.IDisposable
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose5(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposing)
             this.Free();
@@ -35,7 +33,7 @@ internal unsafe class BStringPointer : NativeResourceBase, System.IDisposable
 
     public void Dispose()
     {
-        this.Dispose5(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }

@@ -29,7 +29,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 			bool flag2 = !flag;
 			if (flag2)
 			{
-				base.Dispose8(true);
+				base.Dispose(true);
 			}
 		}
 	}
@@ -299,7 +299,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	/// disposes the base.
 	/// </summary>
 	[HandleProcessCorruptedStateExceptions]
-	protected override void Dispose8([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		bool flag = disposing;
 		if (flag)
@@ -310,12 +310,12 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 			}
 			finally
 			{
-				base.Dispose8(true);
+				base.Dispose(true);
 			}
 		}
 		else
 		{
-			base.Dispose8(false);
+			base.Dispose(false);
 		}
 	}
 

@@ -10,13 +10,13 @@ internal class DisposableCollection : System.IDisposable
     {
         foreach (object item in disposables)
         {
-            System.IDisposable e = item as System.IDisposable;
-            if (e != null)
-                e.Dispose();
+            System.IDisposable disposable = item as System.IDisposable;
+            if (disposable != null)
+                disposable.Dispose();
         }
     }
 
-    protected virtual void Dispose2(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposing)
             this.DisposeAll();
@@ -24,7 +24,7 @@ internal class DisposableCollection : System.IDisposable
 
     public void Dispose()
     {
-        this.Dispose2(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }

@@ -4,23 +4,23 @@ internal unsafe class NativeBufferHolder : NativeResourceBase, System.IDisposabl
 
     private void Release()
     {
-        Module1.d(buffer);
+        Module1.FreeBuffer(buffer);
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose3(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
-        // Both branches pass the same buffer to Module1.d, so the outcome is the same whether or
-        // not disposing is set.
+        // Both branches pass the same buffer to Module1.FreeBuffer, so the outcome is the same
+        // whether or not disposing is set.
         if (disposing)
-            Module1.d(buffer);
+            Module1.FreeBuffer(buffer);
         else
             this.Release();
     }
 
     public void Dispose()
     {
-        this.Dispose3(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }

@@ -229,7 +229,7 @@ internal static unsafe class Module1
     /// <summary>
     /// Frees a buffer allocated with Marshal.AllocHGlobal; null is ignored.
     /// </summary>
-    internal static void d(sbyte* buffer)
+    internal static void FreeBuffer(sbyte* buffer)
     {
         Marshal.FreeHGlobal((IntPtr)buffer);
     }

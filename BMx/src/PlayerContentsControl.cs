@@ -82,17 +82,17 @@ internal sealed partial class PlayerContentsControl : DeviceEventHandler, IConte
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected sealed override void Dispose8(bool disposing)
+    protected sealed override void Dispose(bool disposing)
     {
         // Both branches hand the same flag to the base class, so the disposing and finalizer paths
         // behave alike here.
         if (disposing)
         {
-            base.Dispose8(true);
+            base.Dispose(true);
         }
         else
         {
-            base.Dispose8(false);
+            base.Dispose(false);
         }
     }
 }

@@ -33,7 +33,7 @@ internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceCo
 			bool flag = !completed;
 			if (flag)
 			{
-				base.Dispose8(true);
+				base.Dispose(true);
 			}
 		}
 	}
@@ -106,7 +106,7 @@ internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceCo
 	/// finalizer path only disposes the base.
 	/// </summary>
 	[HandleProcessCorruptedStateExceptions]
-	protected sealed override void Dispose8([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected sealed override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		bool flag = disposing;
 		if (flag)
@@ -117,12 +117,12 @@ internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceCo
 			}
 			finally
 			{
-				base.Dispose8(true);
+				base.Dispose(true);
 			}
 		}
 		else
 		{
-			base.Dispose8(false);
+			base.Dispose(false);
 		}
 	}
 

@@ -37,7 +37,7 @@ internal sealed partial class PlayerOutputControl : NativeCounter, IOutputContro
 			bool flag2 = !flag;
 			if (flag2)
 			{
-				base.Dispose8(true);
+				base.Dispose(true);
 			}
 		}
 	}
@@ -69,7 +69,7 @@ internal sealed partial class PlayerOutputControl : NativeCounter, IOutputContro
 	/// the base, so native output is freed even when Dispose is never called.
 	/// </summary>
 	[HandleProcessCorruptedStateExceptions]
-	protected sealed override void Dispose8([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected sealed override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		bool flag = disposing;
 		if (flag)
@@ -80,7 +80,7 @@ internal sealed partial class PlayerOutputControl : NativeCounter, IOutputContro
 			}
 			finally
 			{
-				base.Dispose8(true);
+				base.Dispose(true);
 			}
 		}
 		else
@@ -91,7 +91,7 @@ internal sealed partial class PlayerOutputControl : NativeCounter, IOutputContro
 			}
 			finally
 			{
-				base.Dispose8(false);
+				base.Dispose(false);
 			}
 		}
 	}

@@ -9,9 +9,7 @@ internal unsafe class UnicodeStringPointer : NativeResourceBase, System.IDisposa
     /// </summary>
     public UnicodeStringPointer(char** target, string value)
     {
-        System.IntPtr allocated = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(value);
-
-        this.handle = allocated;
+        this.handle = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(value);
         *target = (char*)handle.ToPointer();
     }
 
@@ -26,7 +24,7 @@ internal unsafe class UnicodeStringPointer : NativeResourceBase, System.IDisposa
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose4(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposing)
             this.Free();
@@ -36,7 +34,7 @@ internal unsafe class UnicodeStringPointer : NativeResourceBase, System.IDisposa
 
     public void Dispose()
     {
-        this.Dispose4(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }

@@ -166,7 +166,7 @@ internal sealed unsafe partial class PlayerEventDispatcher : System.IDisposable
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected void Dispose6(bool disposing)
+    protected void Dispose(bool disposing)
     {
         if (disposing)
             this.Destroy();
@@ -176,7 +176,7 @@ internal sealed unsafe partial class PlayerEventDispatcher : System.IDisposable
 
     public void Dispose()
     {
-        this.Dispose6(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }
@@ -218,7 +218,7 @@ internal sealed unsafe partial class NotifyEventArgs : System.EventArgs, System.
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected void Dispose7(bool disposing)
+    protected void Dispose(bool disposing)
     {
         if (disposing)
             this.Destroy();
@@ -228,7 +228,7 @@ internal sealed unsafe partial class NotifyEventArgs : System.EventArgs, System.
 
     public void Dispose()
     {
-        this.Dispose7(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }
@@ -284,7 +284,7 @@ internal unsafe class NativeWrapperBase : System.IDisposable
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose8(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         // Explicit disposal also drops the dispatcher reference and marks the object disposed. The
         // finalizer path only clears the context pointer.
@@ -296,7 +296,7 @@ internal unsafe class NativeWrapperBase : System.IDisposable
 
     public void Dispose()
     {
-        this.Dispose8(true);
+        this.Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 }
@@ -315,7 +315,7 @@ internal unsafe class NativeCounter : NativeWrapperBase
             initialized = true;
         }
         finally
-        { if (!initialized) { base.Dispose8(true); } }
+        { if (!initialized) { base.Dispose(true); } }
     }
 
     internal uint Count
