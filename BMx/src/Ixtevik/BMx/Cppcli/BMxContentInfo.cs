@@ -451,59 +451,43 @@ namespace Ixtevik.BMx.Cppcli
             // The genre list is wrapped, not copied: the ReadOnlyCollection is a view over this
             // object's List, so later changes through Upnp_genresList show through the container's
             // Upnp_genre.
-            List<string> m_upnp_genres_temp = this.m_upnp_genres;
             // ReadOnlyCollection throws ArgumentNullException on a null list, so m_upnp_genres
             // must be set before this method runs; the same holds for every list wrapped below.
-            container.Upnp_genre = new ReadOnlyCollection<string>(m_upnp_genres_temp);
+            container.Upnp_genre = new ReadOnlyCollection<string>(this.m_upnp_genres);
             container.Upnp_channelName = this.m_upnp_channel_name;
             container.Upnp_channelNr = this.m_upnp_channel_nr;
             // Nullable values are copied as values, so a missing time stays null in the container
             // instead of becoming DateTime.MinValue.
-            Nullable<DateTime> m_upnp_scheduled_start_time_temp = this.m_upnp_scheduled_start_time;
-            container.Upnp_scheduledStartTime = m_upnp_scheduled_start_time_temp;
-            Nullable<DateTime> m_upnp_scheduled_end_time_temp = this.m_upnp_scheduled_end_time;
-            container.Upnp_scheduledEndTime = m_upnp_scheduled_end_time_temp;
+            container.Upnp_scheduledStartTime = this.m_upnp_scheduled_start_time;
+            container.Upnp_scheduledEndTime = this.m_upnp_scheduled_end_time;
             container.Upnp_rating = this.m_upnp_rating;
             container.Upnp_icon = this.m_upnp_icon;
             container.Upnp_icon_at_arib_resolution = this.m_upnp_icon_at_arib_resolution;
             container.Dc_title = this.m_dc_title;
-            Nullable<DateTime> m_dc_date_temp = this.m_dc_date;
-            container.Dc_date = m_dc_date_temp;
+            container.Dc_date = this.m_dc_date;
             container.Dc_description = this.m_dc_description;
             container.Arib_objectType = this.m_arib_object_type;
-            List<KeyValuePair<string, string>> m_arib_long_descriptions_temp = this.m_arib_long_descriptions;
             // Long descriptions keep their key and value pairs and their order; the pairs are
             // copied by value but the list behind them is shared.
-            container.Arib_longDescription = new ReadOnlyCollection<KeyValuePair<string, string>>(m_arib_long_descriptions_temp);
-            List<byte> m_arib_video_component_type_temp = this.m_arib_video_component_type;
+            container.Arib_longDescription = new ReadOnlyCollection<KeyValuePair<string, string>>(this.m_arib_long_descriptions);
             // Video component bytes are handed over as they are, with no decoding here.
-            container.Arib_videoComponentType = new ReadOnlyCollection<byte>(m_arib_video_component_type_temp);
-            List<AribAudioComponentType> m_arib_audio_component_type_temp = this.m_arib_audio_component_type;
-            container.Arib_audioComponentType = new ReadOnlyCollection<AribAudioComponentType>(m_arib_audio_component_type_temp);
+            container.Arib_videoComponentType = new ReadOnlyCollection<byte>(this.m_arib_video_component_type);
+            container.Arib_audioComponentType = new ReadOnlyCollection<AribAudioComponentType>(this.m_arib_audio_component_type);
             // The container stores copy control info only as text, so this relies on
             // CopyControlInfo.ToString for its format; if CopyControlInfo is a reference type, a
             // null field throws NullReferenceException here.
             container.Arib_copyControlInfo = this.m_arib_copy_control_info.ToString();
-            Nullable<bool> m_arib_data_program_info_temp = this.m_arib_data_program_info;
-            container.Arib_dataProgramInfo = m_arib_data_program_info_temp;
-            Nullable<bool> m_arib_data_program_info_at_sync_temp = this.m_arib_data_program_info_at_sync;
-            container.Arib_dataProgramInfoAtSync = m_arib_data_program_info_at_sync_temp;
-            Nullable<bool> m_arib_multi_view_info_temp = this.m_arib_multi_view_info;
-            container.Arib_multiViewInfo = m_arib_multi_view_info_temp;
-            List<bool> m_arib_caption_info_temp = this.m_arib_caption_info;
+            container.Arib_dataProgramInfo = this.m_arib_data_program_info;
+            container.Arib_dataProgramInfoAtSync = this.m_arib_data_program_info_at_sync;
+            container.Arib_multiViewInfo = this.m_arib_multi_view_info;
             // Caption entries are one flag per entry, true meaning captions are available; an
             // empty list yields an empty collection, not null.
-            container.Arib_captionInfo = new ReadOnlyCollection<bool>(m_arib_caption_info_temp);
-            // The local has the same name as the field; it is only a copy, and this. is what still
-            // reaches the field.
-            Nullable<bool> m_arib_multi_e_s_info = this.m_arib_multi_e_s_info;
-            container.Arib_multiESInfo = m_arib_multi_e_s_info;
-            Nullable<bool> m_arib_ca_program_info_temp = this.m_arib_ca_program_info;
-            container.Arib_caProgramInfo = m_arib_ca_program_info_temp;
+            container.Arib_captionInfo = new ReadOnlyCollection<bool>(this.m_arib_caption_info);
+            container.Arib_multiESInfo = this.m_arib_multi_e_s_info;
+            container.Arib_caProgramInfo = this.m_arib_ca_program_info;
             // Price is passed as the raw string; null stays null.
             container.Arib_caProgramInfoAtPrice = this.m_arib_ca_program_info_at_price;
-            Nullable<bool> m_arib_ca_program_info_at_available_temp = this.m_arib_ca_program_info_at_available;
-            container.Arib_caProgramInfoAtAvailable = m_arib_ca_program_info_at_available_temp;
+            container.Arib_caProgramInfoAtAvailable = this.m_arib_ca_program_info_at_available;
             container.AirTuner_genreCode = this.m_air_tuner_genre_code;
             container.AirTuner_networkID = this.m_air_tuner_network_i_d;
             container.AirTuner_transportStreamID = this.m_air_tuner_transport_stream_i_d;
@@ -517,18 +501,14 @@ namespace Ixtevik.BMx.Cppcli
             // Signal strength stays a string, so a percentage such as "85" is not parsed or
             // range-checked here.
             container.Upnp_signalStrength = this.m_upnp_signal_strength;
-            Nullable<bool> m_upnp_signal_locked = this.m_upnp_signal_locked;
-            container.Upnp_signalLocked = m_upnp_signal_locked;
-            Nullable<bool> m_upnp_tuned = this.m_upnp_tuned;
-            container.Upnp_tuned = m_upnp_tuned;
-            Nullable<bool> m_air_tuner_protection = this.m_air_tuner_protection;
-            container.AirTuner_protection = m_air_tuner_protection;
+            container.Upnp_signalLocked = this.m_upnp_signal_locked;
+            container.Upnp_tuned = this.m_upnp_tuned;
+            container.AirTuner_protection = this.m_air_tuner_protection;
             // Copy count is passed through as text, with no check of its form.
             container.AirTuner_copyCount = this.m_air_tuner_copy_count;
             container.AirTuner_label = this.m_air_tuner_label;
             container.AirTuner_thumbnailURI = this.m_air_tuner_thumbnail;
-            Nullable<bool> m_air_tuner_recording_state_temp = this.m_air_tuner_recording_state;
-            container.AirTuner_recordingState = m_air_tuner_recording_state_temp;
+            container.AirTuner_recordingState = this.m_air_tuner_recording_state;
             container.AirTuner_recordedState = this.m_air_tuner_recorded_state;
             // Sizes stay strings, so byte counts above int.MaxValue, such as "3000000000", pass
             // through without overflow.
@@ -545,9 +525,8 @@ namespace Ixtevik.BMx.Cppcli
             // The container takes the EPG as a string; a null Uri becomes string.Empty rather than
             // null, so readers of the container cannot tell a missing EPG from an empty one.
             container.AirTuner_epg = this.m_air_tuner_epg == null ? string.Empty : this.m_air_tuner_epg.ToString();
-            List<Res> m_bmx_res_temp = this.m_bmx_res;
             // The resource list is shared through a read-only view like the other lists.
-            container.Res = new ReadOnlyCollection<Res>(m_bmx_res_temp);
+            container.Res = new ReadOnlyCollection<Res>(this.m_bmx_res);
             // Album and album-art URIs are not part of this content, so they are set to empty
             // collections, not null, and readers of the container can enumerate them without a
             // null check.

@@ -55,7 +55,7 @@ namespace Ixtevik.BMx.Cppcli
         /// <summary>
         /// Enumeration type about the hardware connection of the local device.
         /// </summary>
-        private AdapterType m_at;
+        private AdapterType m_adapter_type;
 
         /// <summary>
         /// The IP address of hardware connected with local device.
@@ -79,10 +79,10 @@ namespace Ixtevik.BMx.Cppcli
         /// Copies everything out of the native struct at once, so the native memory can be freed
         /// after this returns.
         /// </summary>
-        internal unsafe BMxDevInfo(dmx_device_info_t* iptrInstance)
+        internal unsafe BMxDevInfo(dmx_device_info_t* dmxDevInfo)
         {
             // A null pointer is refused up front, before any field of it is read.
-            if (iptrInstance == null)
+            if (dmxDevInfo == null)
             {
                 throw new InvalidOperationException("dmxDevInfo is null.");
             }
@@ -90,47 +90,46 @@ namespace Ixtevik.BMx.Cppcli
             Encoding encoding = Encoding.UTF8;
             // The first 16 bytes of the struct are read as the UDN; this assumes the UDN is its
             // first member.
-            byte[] udnHex = new byte[16];
-            IntPtr ptr = (IntPtr)iptrInstance;
-            Marshal.Copy(ptr, udnHex, 0, udnHex.Length);
+            byte[] udnBytes = new byte[16];
+            Marshal.Copy((IntPtr)dmxDevInfo, udnBytes, 0, udnBytes.Length);
             // Guid(byte[]) reads the first three groups little-endian, so the bytes are not laid
             // out in textual order.
-            m_udn = new Guid(udnHex);
+            m_udn = new Guid(udnBytes);
 
             // The type is a bit mask: bit 0 means server (DMS), bit 1 means renderer (DMR); a
             // device can have both.
-            uint typeMask = (uint)iptrInstance->type;
+            uint typeMask = dmxDevInfo->type;
 
             m_is_dms = (typeMask & 1) != 0;
             // Example: mask 3 sets both IsDMS and IsDMR; mask 2 sets only IsDMR.
             m_is_dmr = ((typeMask >> 1) & 1) != 0;
-            m_name = NativeString.ToManagedString((sbyte*)iptrInstance->friendly_name, encoding);
-            m_manufacturer = NativeString.ToManagedString((sbyte*)iptrInstance->manufacturer, encoding);
-            m_model = NativeString.ToManagedString((sbyte*)iptrInstance->model_name, encoding);
-            m_serial_number = NativeString.ToManagedString((sbyte*)iptrInstance->serial_number, encoding);
+            m_name = NativeString.ToManagedString(dmxDevInfo->friendly_name, encoding);
+            m_manufacturer = NativeString.ToManagedString(dmxDevInfo->manufacturer, encoding);
+            m_model = NativeString.ToManagedString(dmxDevInfo->model_name, encoding);
+            m_serial_number = NativeString.ToManagedString(dmxDevInfo->serial_number, encoding);
             // The native manufacturer_id is what is stored as the port number.
-            m_port_number = NativeString.ToManagedString((sbyte*)iptrInstance->manufacturer_id, encoding);
+            m_port_number = NativeString.ToManagedString(dmxDevInfo->manufacturer_id, encoding);
 
             // Adapter values that are not recognised become UNKNOWN rather than an error.
-            switch (iptrInstance->a_adapter_type)
+            switch (dmxDevInfo->a_adapter_type)
             {
                 case dmx_network_adapter_type.ADAPTER_WIRELESS:
-                    m_at = AdapterType.WIRELESS;
+                    m_adapter_type = AdapterType.WIRELESS;
                     break;
                 case dmx_network_adapter_type.ADAPTER_WIRED:
-                    m_at = AdapterType.WIRED;
+                    m_adapter_type = AdapterType.WIRED;
                     break;
                 case dmx_network_adapter_type.ADAPTER_VIRTUAL:
-                    m_at = AdapterType.VIRTUAL;
+                    m_adapter_type = AdapterType.VIRTUAL;
                     break;
                 default:
-                    m_at = AdapterType.UNKNOWN;
+                    m_adapter_type = AdapterType.UNKNOWN;
                     break;
             }
 
             uint ipv4;
             // Zero means no address, so Ipv4address stays null.
-            ipv4 = (uint)iptrInstance->Ipv4address;
+            ipv4 = dmxDevInfo->Ipv4address;
             if (ipv4 != 0)
             {
                 // IPAddress(long) expects the bytes in network order, so the host-order value is
@@ -141,7 +140,7 @@ namespace Ixtevik.BMx.Cppcli
 
             uint i;
             // Checks the six MAC bytes for one that is not zero.
-            byte* macptr = (byte*)iptrInstance->Mac;
+            byte* macptr = dmxDevInfo->Mac;
             for (i = 0; i < 6; i++)
             {
                 if (*(macptr + (int)i) != 0)
@@ -152,8 +151,7 @@ namespace Ixtevik.BMx.Cppcli
             if (i != 6)
             {
                 byte[] macaddr = new byte[6];
-                IntPtr macPtr = (IntPtr)macptr;
-                Marshal.Copy(macPtr, macaddr, 0, 6);
+                Marshal.Copy((IntPtr)macptr, macaddr, 0, 6);
 
                 m_mac = new PhysicalAddress(macaddr);
             }
@@ -230,7 +228,7 @@ namespace Ixtevik.BMx.Cppcli
         /// </summary>
         public AdapterType AType
         {
-            get { return m_at; }
+            get { return m_adapter_type; }
         }
 
         /// <summary>
