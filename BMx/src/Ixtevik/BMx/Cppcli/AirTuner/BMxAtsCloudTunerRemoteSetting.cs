@@ -29,8 +29,6 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         /// <param name="param"></param>
         public BMxAtsCloudTunerRemoteSetting(CloudTunerConnectParameter param)
         {
-            Encoding enc = Encoding.UTF8;
-
             // リモートP2P接続方法
             at_remoteP2pTypeMask = 0;
 

@@ -47,14 +47,13 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
         {
             BMxAtsCloudTunerXmppAccontInfo info = new BMxAtsCloudTunerXmppAccontInfo();
 
-            // Fields _1 to _5 map in order to Server, Port, Username, Password and Id.
-            CloudTunerXmppAccountSettings ret = new CloudTunerXmppAccountSettings();
+            CloudTunerXmppAccountSettings settings = new CloudTunerXmppAccountSettings();
 
-            info.at_server = ret._1;
-            info.at_port = ret._2;
-            info.at_username = ret._3;
-            info.at_password = ret._4;
-            info.at_id = ret._5;
+            info.at_server = settings.Server;
+            info.at_port = settings.Port;
+            info.at_username = settings.Username;
+            info.at_password = settings.Password;
+            info.at_id = settings.Id;
 
             return info;
 

@@ -13,8 +13,8 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
     /// </summary>
     public sealed class BMxAtsRemoteControl : IDisposable
     {
-        private RemoteControlCategory at_rctType;
-        private RemoteControlType at_rctType2;
+        private RemoteControlCategory at_rctCategory;
+        private RemoteControlType at_rctType;
         private String at_rctAccount;
 
         /// <summary>
@@ -27,13 +27,13 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
 
             // The integers are cast to the enums unchecked, so values with no named member pass
             // through as they are.
-            at_rctType = (RemoteControlCategory)(*(Int32*)ptr);
-            at_rctType2 = (RemoteControlType)(*(Int32*)((Byte*)ptr + sizeof(Int32)));
+            at_rctCategory = (RemoteControlCategory)(*(Int32*)ptr);
+            at_rctType = (RemoteControlType)(*(Int32*)((Byte*)ptr + sizeof(Int32)));
             at_rctAccount = Cppcli.Common.Ptr2Str((SByte*)((Byte*)ptr + sizeof(Int32) + sizeof(Int32)), enc);
         }
 
-        public RemoteControlCategory RemoteControl { get { return this.at_rctType; } }
-        public RemoteControlType Type { get { return this.at_rctType2; } }
+        public RemoteControlCategory RemoteControl { get { return this.at_rctCategory; } }
+        public RemoteControlType Type { get { return this.at_rctType; } }
         public String Account { get { return this.at_rctAccount; } }
 
         #region IDisposable メンバ

@@ -31,20 +31,20 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
             this.horizontalPosition = (BMxAtsAutoDisplayMessageHorizontalPosition)(*(int*)((nint)autoDisplayMessageStruct + 28));
             this.verticalPosition = (BMxAtsAutoDisplayMessageVerticalPosition)(*(int*)
                                 ((nint)autoDisplayMessageStruct + 32));
-            sbyte* innerTp;
+            sbyte* text;
             // The int at offset 20 is compared as unsigned. At 16 or more, the pointer-sized field
             // at offset 0 holds the address of the text. Below 16, the text lies inline starting
             // at offset 0. A negative value such as -1 becomes 4294967295 and takes the pointer
             // path.
             if ((uint)16 <= (uint)*(int*)((nint)autoDisplayMessageStruct + 20))
             {
-                innerTp = *(sbyte**)autoDisplayMessageStruct;
+                text = *(sbyte**)autoDisplayMessageStruct;
             } else
             {
-                innerTp = (sbyte*)autoDisplayMessageStruct;
+                text = (sbyte*)autoDisplayMessageStruct;
             }
             // The text is decoded as UTF-8.
-            this.description = NativeApi.ToManagedString(innerTp, System.Text.Encoding.UTF8);
+            this.description = NativeApi.ToManagedString(text, System.Text.Encoding.UTF8);
         }
 
         private void g_InvokeDispose()

@@ -33,23 +33,20 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
                 this.RawObjectId = NativeString.ToManagedString((sbyte*)(raw + 4), enc);
                 this.RawDate = NativeString.ToManagedString((sbyte*)(raw + 24), enc);
                 this.RawDescription = NativeString.ToManagedString((sbyte*)(raw + 44), enc);
-                int fepSelector = *(int*)raw;
                 // The first int selects the filled fields. 0 fills the group and message ids, and
                 // 1 fills the message type. Any other value fills neither.
-                switch (fepSelector)
+                switch (*(int*)raw)
                 {
-                    case 0:
+                    case (int)BMxAtsMessageType.EMM_MESSAGE:
                         this.RawBroadcasterGroupId = *(int*)(raw + 444);
                         this.RawMessageId = *(int*)(raw + 448);
                         break;
-                    case 1:
+                    case (int)BMxAtsMessageType.RECEIVER_MESSAGE:
                         this.RawReceiverMessageType = NativeString.ToManagedString((sbyte*)(raw + 456), enc);
                         break;
                 }
-                bool tmp2 = false;
                 // Any nonzero value counts as read, and it is taken whatever the selector is.
-                tmp2 = (0 == *(int*)(raw + 452)) ? false : true;
-                this.RawReading = tmp2;
+                this.RawReading = (0 == *(int*)(raw + 452)) ? false : true;
             }
         }
 

@@ -80,13 +80,12 @@ namespace Ixtevik.BMx.Cppcli.AirTuner {
                 List<KeyValuePair<byte, byte>> lkvp = new List<KeyValuePair<byte, byte>>();
                 // Each content byte packs two four-bit codes. The high nibble is the major genre
                 // and the low nibble the minor genre, so 0x12 becomes the pair (1, 2).
-                foreach (byte x in this.contentNibble) {
-                    byte y = (byte)(x >> 4);
+                foreach (byte contentByte in this.contentNibble) {
+                    byte major = (byte)(contentByte >> 4);
                     // A major value of 14 is user-defined, so it is dropped and never reaches
                     // GenreCode.
-                    if (y != 14) { // ユーザ定義
-                        KeyValuePair<byte, byte> kvp = new KeyValuePair<byte, byte>(y, (byte)(x & 0x0f));
-                        lkvp.Add(kvp);
+                    if (major != 14) { // ユーザ定義
+                        lkvp.Add(new KeyValuePair<byte, byte>(major, (byte)(contentByte & 0x0f)));
                     }
                 }
                 pi.GenreCode = new ReadOnlyCollection<KeyValuePair<byte, byte>>(lkvp);

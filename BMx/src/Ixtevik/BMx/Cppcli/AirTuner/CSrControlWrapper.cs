@@ -49,14 +49,14 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
             // destructor.
             this.weakPtr = ptr;
             // Unmanagedのメモリーを確保する
-            SrNativeBuffer* ptr2 = (SrNativeBuffer*)Marshal.AllocHGlobal((int)sizeof(SrNativeBuffer));
+            SrNativeBuffer* buffer = (SrNativeBuffer*)Marshal.AllocHGlobal(sizeof(SrNativeBuffer));
             bool initialized = false;
             try
             {   // 上で確保したメモリーを初期化する
-                if (ptr2 != null)
+                if (buffer != null)
                 {
-                    Cppcli.Common.SetClearCallback((SrNativeBufferHeader*)ptr2);
-                    this.cbPtr = ptr2;  // ポインタ保存
+                    Cppcli.Common.SetClearCallback((SrNativeBufferHeader*)buffer);
+                    this.cbPtr = buffer;  // ポインタ保存
                 }
                 else
                 {
@@ -70,7 +70,7 @@ namespace Ixtevik.BMx.Cppcli.AirTuner
             {
                 if (!initialized)
                 {   //例外発生の場合は確保したメモリーをMarshalで解放する
-                    Marshal.FreeHGlobal((IntPtr)ptr2);
+                    Marshal.FreeHGlobal((IntPtr)buffer);
                 }
             }
         }

@@ -66,19 +66,19 @@ namespace Ixtevik.BMx.Data.AirTuner
         }
 
         /// <summary>サーバー</summary>
-        public string _1 { get { return this.Get("server"); } }
+        public string Server { get { return this.Get("server"); } }
 
         /// <summary>ポート</summary>
-        public string _2 { get { return this.Get("port"); } }
+        public string Port { get { return this.Get("port"); } }
 
         /// <summary>ユーザー名</summary>
-        public string _3 { get { return this.Get("username"); } }
+        public string Username { get { return this.Get("username"); } }
 
         /// <summary>パスワード</summary>
-        public string _4 { get { return this.Get("password"); } }
+        public string Password { get { return this.Get("password"); } }
 
         /// <summary>ID</summary>
-        public string _5 { get { return this.Get("id"); } }
+        public string Id { get { return this.Get("id"); } }
 
         /// <summary>
         /// A key that the file does not set reads as empty text.
