@@ -26,8 +26,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 		}
 		finally
 		{
-			bool flag2 = !flag;
-			if (flag2)
+			if (!flag)
 			{
 				base.Dispose(true);
 			}
@@ -47,8 +46,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 		set
 		{
 			IDisposable disposable = this.outputControl;
-			bool flag = disposable != null;
-			if (flag)
+			if (disposable != null)
 			{
 				disposable.Dispose();
 			}
@@ -77,18 +75,15 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	{
 		using (ObjectLock objectLock = new ObjectLock(this))
 		{
-			bool flag = this.signalEvent != null;
-			if (flag)
+			if (this.signalEvent != null)
 			{
 				throw new InvalidOperationException();
 			}
-			bool flag2 = this.readyEvent != null;
-			if (flag2)
+			if (this.readyEvent != null)
 			{
 				throw new InvalidOperationException();
 			}
-			bool flag3 = signal;
-			if (flag3)
+			if (signal)
 			{
 				this.signalEvent = new AutoResetEvent(false);
 			}
@@ -107,12 +102,10 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	{
 		using (ObjectLock objectLock = new ObjectLock(this))
 		{
-			bool flag = signal;
-			if (flag)
+			if (signal)
 			{
 				AutoResetEvent autoResetEvent = this.signalEvent;
-				bool flag2 = autoResetEvent != null;
-				if (flag2)
+				if (autoResetEvent != null)
 				{
 					autoResetEvent.Dispose();
 				}
@@ -121,8 +114,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 			else
 			{
 				AutoResetEvent autoResetEvent2 = this.readyEvent;
-				bool flag3 = autoResetEvent2 != null;
-				if (flag3)
+				if (autoResetEvent2 != null)
 				{
 					autoResetEvent2.Dispose();
 				}
@@ -136,19 +128,16 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	{
 		using (ObjectLock objectLock = new ObjectLock(this))
 		{
-			bool flag = signal;
-			if (flag)
+			if (signal)
 			{
-				bool flag2 = this.signalEvent != null;
-				if (flag2)
+				if (this.signalEvent != null)
 				{
 					return true;
 				}
 			}
 			else
 			{
-				bool flag3 = this.readyEvent != null;
-				if (flag3)
+				if (this.readyEvent != null)
 				{
 					return true;
 				}
@@ -231,8 +220,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	{
 		using (ObjectLock objectLock = new ObjectLock(this))
 		{
-			bool flag = this.resetEvent != null;
-			if (flag)
+			if (this.resetEvent != null)
 			{
 				throw new InvalidOperationException();
 			}
@@ -245,8 +233,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 		using (ObjectLock objectLock = new ObjectLock(this))
 		{
 			AutoResetEvent autoResetEvent = this.resetEvent;
-			bool flag = autoResetEvent != null;
-			if (flag)
+			if (autoResetEvent != null)
 			{
 				autoResetEvent.Dispose();
 			}
@@ -259,8 +246,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	{
 		using (ObjectLock objectLock = new ObjectLock(this))
 		{
-			bool flag = this.resetEvent != null;
-			if (flag)
+			if (this.resetEvent != null)
 			{
 				return true;
 			}
@@ -301,8 +287,7 @@ internal abstract partial class DeviceEventHandler : NativeCounter
 	[HandleProcessCorruptedStateExceptions]
 	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		bool flag = disposing;
-		if (flag)
+		if (disposing)
 		{
 			try
 			{

@@ -30,8 +30,7 @@ internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceCo
 		}
 		finally
 		{
-			bool flag = !completed;
-			if (flag)
+			if (!completed)
 			{
 				base.Dispose(true);
 			}
@@ -46,57 +45,52 @@ internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceCo
 	private void ReleaseContents(NotifyEventArgs e)
 	{
 		Dictionary<uint, PlayerContentsControl> dictionary = this.contents;
-		bool flag = dictionary != null;
-		if (flag)
+		if (dictionary != null)
 		{
-			Dictionary<uint, PlayerContentsControl> dictionary2 = null;
+			Dictionary<uint, PlayerContentsControl> released = null;
 			// The Count check is done before the lock is taken, so contents added after it may be
 			// left for a later call.
-			bool flag2 = this.releasedContents != null && dictionary.Count > 0;
-			if (flag2)
+			if (this.releasedContents != null && dictionary.Count > 0)
 			{
 				using (ObjectLock objectLock = new ObjectLock(this.contentsLock))
 				{
-					dictionary2 = new Dictionary<uint, PlayerContentsControl>(this.contents.Count);
-					foreach (KeyValuePair<uint, PlayerContentsControl> keyValuePair in this.contents)
+					released = new Dictionary<uint, PlayerContentsControl>(this.contents.Count);
+					foreach (KeyValuePair<uint, PlayerContentsControl> entry in this.contents)
 					{
 						// Remembers the ContentsId of every released key. A key released again
 						// overwrites its earlier entry instead of throwing on a duplicate.
-						bool flag3 = this.releasedContents.ContainsKey(keyValuePair.Key);
-						if (flag3)
+						if (this.releasedContents.ContainsKey(entry.Key))
 						{
-							this.releasedContents[keyValuePair.Key] = keyValuePair.Value.ContentsId;
+							this.releasedContents[entry.Key] = entry.Value.ContentsId;
 						}
 						else
 						{
-							this.releasedContents.Add(keyValuePair.Key, keyValuePair.Value.ContentsId);
+							this.releasedContents.Add(entry.Key, entry.Value.ContentsId);
 						}
-						dictionary2.Add(keyValuePair.Key, keyValuePair.Value);
+						released.Add(entry.Key, entry.Value);
 					}
 					this.contents.Clear();
 				}
 			}
-			bool flag4 = dictionary2 != null;
-			if (flag4)
+			if (released != null)
 			{
-				foreach (KeyValuePair<uint, PlayerContentsControl> keyValuePair2 in dictionary2)
+				foreach (KeyValuePair<uint, PlayerContentsControl> entry in released)
 				{
 					// A failing Finish is ignored so that Dispose still runs and the remaining
 					// contents are still released.
 					try
 					{
-						keyValuePair2.Value.Finish(true);
+						entry.Value.Finish(true);
 					}
 					catch (Exception)
 					{
 					}
-					bool flag5 = keyValuePair2.Value != null;
-					if (flag5)
+					if (entry.Value != null)
 					{
-						keyValuePair2.Value.Dispose();
+						entry.Value.Dispose();
 					}
 				}
-				dictionary2.Clear();
+				released.Clear();
 			}
 		}
 	}
@@ -108,8 +102,7 @@ internal sealed partial class PlayerDeviceControl : NativeWrapperBase, IDeviceCo
 	[HandleProcessCorruptedStateExceptions]
 	protected sealed override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		bool flag = disposing;
-		if (flag)
+		if (disposing)
 		{
 			try
 			{

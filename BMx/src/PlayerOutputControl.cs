@@ -34,8 +34,7 @@ internal sealed partial class PlayerOutputControl : NativeCounter, IOutputContro
 		}
 		finally
 		{
-			bool flag2 = !flag;
-			if (flag2)
+			if (!flag)
 			{
 				base.Dispose(true);
 			}
@@ -71,8 +70,7 @@ internal sealed partial class PlayerOutputControl : NativeCounter, IOutputContro
 	[HandleProcessCorruptedStateExceptions]
 	protected sealed override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		bool flag = disposing;
-		if (flag)
+		if (disposing)
 		{
 			try
 			{

@@ -23,8 +23,7 @@ internal class PlayerTypeConverter
 	/// </summary>
 	public static void SetCharacterSet(CharacterSet value)
 	{
-		bool flag = value >= CharacterSet.DEFAULT && value <= CharacterSet.BMXCPPCLIBMXTVCAPTION;
-		if (flag)
+		if (value >= CharacterSet.DEFAULT && value <= CharacterSet.BMXCPPCLIBMXTVCAPTION)
 		{
 			PlayerTypeConverter.characterSet = value;
 		}
@@ -188,30 +187,24 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static LanguageCode ToLanguageCode(uint value)
 	{
-		bool flag = value <= 6975598U;
 		LanguageCode result;
-		if (flag)
+		if (value <= 6975598U)
 		{
-			bool flag2 = value != 6975598U;
-			if (flag2)
+			if (value != 6975598U)
 			{
-				bool flag3 = value <= 6648931U;
-				if (flag3)
+				if (value <= 6648931U)
 				{
-					bool flag4 = value == 6648931U;
-					if (flag4)
+					if (value == 6648931U)
 					{
 						result = LanguageCode.ETC;
 						return result;
 					}
-					bool flag5 = value == 6579573U;
-					if (flag5)
+					if (value == 6579573U)
 					{
 						result = LanguageCode.DEU;
 						return result;
 					}
-					bool flag6 = value == 6647399U;
-					if (flag6)
+					if (value == 6647399U)
 					{
 						result = LanguageCode.ENG;
 						return result;
@@ -219,14 +212,12 @@ internal class PlayerTypeConverter
 				}
 				else
 				{
-					bool flag7 = value == 6713953U;
-					if (flag7)
+					if (value == 6713953U)
 					{
 						result = LanguageCode.FRA;
 						return result;
 					}
-					bool flag8 = value == 6911073U;
-					if (flag8)
+					if (value == 6911073U)
 					{
 						result = LanguageCode.ITA;
 						return result;
@@ -242,23 +233,19 @@ internal class PlayerTypeConverter
 		}
 		else
 		{
-			bool flag9 = value <= 7565409U;
-			if (flag9)
+			if (value <= 7565409U)
 			{
-				bool flag10 = value == 7565409U;
-				if (flag10)
+				if (value == 7565409U)
 				{
 					result = LanguageCode.SPA;
 					return result;
 				}
-				bool flag11 = value == 7040882U;
-				if (flag11)
+				if (value == 7040882U)
 				{
 					result = LanguageCode.KOR;
 					return result;
 				}
-				bool flag12 = value == 7501171U;
-				if (flag12)
+				if (value == 7501171U)
 				{
 					result = LanguageCode.RUS;
 					return result;
@@ -266,8 +253,7 @@ internal class PlayerTypeConverter
 			}
 			else
 			{
-				bool flag13 = value == 8022127U;
-				if (flag13)
+				if (value == 8022127U)
 				{
 					result = LanguageCode.ZHO;
 					return result;
@@ -285,12 +271,10 @@ internal class PlayerTypeConverter
 	internal static unsafe AudioComponent ToAudioComponent(AudioComponentNative* component)
 	{
 		AudioComponent result = new AudioComponent();
-		AudioComponent AudioComponent = result;
 		// Both branches give the same byte, so byte.MaxValue is passed through as is. The getter
 		// may be called twice, so it must have no side effects.
-		bool flag = NativeMethods.GetComponentTag(component) == byte.MaxValue;
 		byte componentTag;
-		if (flag)
+		if (NativeMethods.GetComponentTag(component) == byte.MaxValue)
 		{
 			componentTag = byte.MaxValue;
 		}
@@ -298,7 +282,7 @@ internal class PlayerTypeConverter
 		{
 			componentTag = NativeMethods.GetComponentTag(component);
 		}
-		AudioComponent.ComponentTag = componentTag;
+		result.ComponentTag = componentTag;
 		// The native type is narrowed to a byte, so any bits above the low eight are dropped.
 		result.ComponentType = (byte)NativeMethods.GetComponentType(component);
 		return result;
@@ -346,16 +330,14 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static MediaFormatValue ToMediaFormatCode(DlnaMediaFormat value)
 	{
-		bool flag = value == DlnaMediaFormat.AVC_TS_MP_HD_MPEG1_L2_ISO;
 		MediaFormatValue result;
-		if (flag)
+		if (value == DlnaMediaFormat.AVC_TS_MP_HD_MPEG1_L2_ISO)
 		{
 			result = MediaFormatValue.BMXCPPCLIMEDIAFORMATNULL;
 		}
 		else
 		{
-			bool flag2 = value == DlnaMediaFormat.AVC_TS_MP_HD_KO_T;
-			if (flag2)
+			if (value == DlnaMediaFormat.AVC_TS_MP_HD_KO_T)
 			{
 				result = MediaFormatValue.BMXCPPCLIMEDIAFORMATKORTS;
 			}
@@ -379,8 +361,7 @@ internal class PlayerTypeConverter
 		SeekAvailability seekAvailability = jump;
 		if (seekAvailability != SeekAvailability.DISABLE)
 		{
-			bool flag = masterSlave == SeekAvailability.DISABLE;
-			if (flag)
+			if (masterSlave == SeekAvailability.DISABLE)
 			{
 				result = SeekAvailabilityValue.BMXCPPCLIJUMPENABLE_MASTER_SLAVE_DISABLE;
 			}
@@ -391,8 +372,7 @@ internal class PlayerTypeConverter
 		}
 		else
 		{
-			bool flag2 = masterSlave != SeekAvailability.DISABLE;
-			if (flag2)
+			if (masterSlave != SeekAvailability.DISABLE)
 			{
 				result = SeekAvailabilityValue.BMXCPPCLIJUMPDISABLE_MASTER_SLAVE_ENABLE;
 			}
@@ -405,16 +385,14 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static VideoRendererValue ToVideoRendererCode(VideoRenderer value)
 	{
-		bool flag = value == VideoRenderer.VMR9;
 		VideoRendererValue result;
-		if (flag)
+		if (value == VideoRenderer.VMR9)
 		{
 			result = VideoRendererValue.BMXCPPCLIRENDERERVMR9;
 		}
 		else
 		{
-			bool flag2 = value == VideoRenderer.EVR;
-			if (flag2)
+			if (value == VideoRenderer.EVR)
 			{
 				result = VideoRendererValue.BMXCPPCLIRENDERREVR;
 			}
@@ -447,16 +425,14 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static AudioDecodeModeValue ToAudioDecodeCode(AudioDecodeMode value)
 	{
-		bool flag = value == AudioDecodeMode.MODE_MAIN;
 		AudioDecodeModeValue result;
-		if (flag)
+		if (value == AudioDecodeMode.MODE_MAIN)
 		{
 			result = AudioDecodeModeValue.BMXCPPCLIAUDIODECODEMAIN;
 		}
 		else
 		{
-			bool flag2 = value == AudioDecodeMode.MODE_SUB;
-			if (flag2)
+			if (value == AudioDecodeMode.MODE_SUB)
 			{
 				result = AudioDecodeModeValue.BMXCPPCLIAUDIODECODESUB;
 			}
@@ -479,16 +455,14 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static VideoWideModeValue ToVideoWideModeCode(VideoWideMode value)
 	{
-		bool flag = value == VideoWideMode.PILLAR_BOX;
 		VideoWideModeValue result;
-		if (flag)
+		if (value == VideoWideMode.PILLAR_BOX)
 		{
 			result = VideoWideModeValue.BMXCPPCLIVIDEOWIDEMODEPILLARBOX;
 		}
 		else
 		{
-			bool flag2 = value == VideoWideMode.ZOOM;
-			if (flag2)
+			if (value == VideoWideMode.ZOOM)
 			{
 				result = VideoWideModeValue.BMXCPPCLIVIDEOWIDEMODEZOOM;
 			}
@@ -506,16 +480,14 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static CharacterSetValue ToCharacterSetCode(CharacterSet value)
 	{
-		bool flag = value == CharacterSet.BMXCPPCLIETC;
 		CharacterSetValue result;
-		if (flag)
+		if (value == CharacterSet.BMXCPPCLIETC)
 		{
 			result = CharacterSetValue.BMXCPPCLICARACTERSETLATINUTF8;
 		}
 		else
 		{
-			bool flag2 = value == CharacterSet.BMXCPPCLIBMXTVCAPTION;
-			if (flag2)
+			if (value == CharacterSet.BMXCPPCLIBMXTVCAPTION)
 			{
 				result = CharacterSetValue.BMXCPPCLICARACTERSETBMXTVCAPTION;
 			}
@@ -532,16 +504,14 @@ internal class PlayerTypeConverter
 	/// </summary>
 	internal static AutoDisplayValue ToAutoDisplayCode(BMxAtsAutoDisplayMessageDisplay value)
 	{
-		bool flag = value == BMxAtsAutoDisplayMessageDisplay.ERASABLE_DISPLAY;
 		AutoDisplayValue result;
-		if (flag)
+		if (value == BMxAtsAutoDisplayMessageDisplay.ERASABLE_DISPLAY)
 		{
 			result = AutoDisplayValue.BMXCPPCLIAUTODISPLAYMESSAGEDISPLAYERASABLE;
 		}
 		else
 		{
-			bool flag2 = value == BMxAtsAutoDisplayMessageDisplay.FORCED_DISPLAY;
-			if (flag2)
+			if (value == BMxAtsAutoDisplayMessageDisplay.FORCED_DISPLAY)
 			{
 				result = AutoDisplayValue.BMXCPPCLIAUTODISPLAYMESSAGEDISPLAYFORCED;
 			}
